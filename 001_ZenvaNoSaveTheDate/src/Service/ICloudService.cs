@@ -1,0 +1,10 @@
+namespace ZenvaNo.SaveTheDate.Service
+{
+    public interface ICloudService
+    {
+        /// <summary>
+        /// The void return gives callers no completion or failure signal.
+        /// </summary>
+        void Upload();
+    }
+}

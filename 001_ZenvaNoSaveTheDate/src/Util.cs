@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Xamarin.Forms;
+
+namespace ZenvaNo.SaveTheDate
+{
+	public static class Util
+	{
+		public static HtmlWebViewSource ConvertToHtml(string newValue)
+		{
+			var htmlSource = new HtmlWebViewSource();
+			var oldValue = newValue;
+
+			if (newValue != null)
+			{
+				// Html and BaseUrl are set only for non-null input; a null string returns an empty
+				// source with no base URL.
+				htmlSource.Html = oldValue;
+				htmlSource.BaseUrl = DependencyService.Get<IBaseURL>().Get();
+			}
+
+			return htmlSource;
+		}
+
+		public static void OnNavigate(Uri uri)
+		{
+			Device.OpenUri(uri);
+		}
+
+		public static string GetTextResource(string filename) 
+		{
+			var assembly = typeof(Util).GetTypeInfo().Assembly;
+			// The name must match the embedded resource path exactly, e.g. "Foo" resolves to
+			// ZenvaNo.SaveTheDate.TextAssets.Foo.txt.
+			var resourcePath = "ZenvaNo.SaveTheDate.TextAssets." + filename + ".txt";
+			var stream = assembly.GetManifestResourceStream(resourcePath);
+			var text = "";
+			using (var reader = new System.IO.StreamReader(stream)) {
+				text = reader.ReadToEnd();
+			}
+			return text;
+		}
+	}
+}

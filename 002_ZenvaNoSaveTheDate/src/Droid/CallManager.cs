@@ -1,0 +1,28 @@
+using System;
+using Android.Content;
+using Android.Net;
+using Xamarin.Forms;
+
+namespace ZenvaNo.SaveTheDate.Droid
+{
+    public class CallManager : ICallManager
+    {
+        public void Call(string number)
+        {
+            try
+            {
+                // The number is inserted unescaped into a tel: URI.
+                var uri = Android.Net.Uri.Parse(String.Format("tel:{0}", number));
+                Console.WriteLine("Request: " + number + ". Calling: " + uri.ToString());
+                // ActionCall dials at once and needs the CALL_PHONE permission; failures are only
+                // logged.
+                var intent = new Intent(Intent.ActionCall, uri);
+                Forms.Context.StartActivity(intent);
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.Message);
+            }
+        }
+    }
+}
