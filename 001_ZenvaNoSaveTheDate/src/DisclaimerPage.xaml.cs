@@ -5,8 +5,6 @@ using System.Windows.Input;
 using Xamarin.Forms;
 using System.Runtime.CompilerServices;
 
-using ZenvaNo.SaveTheDate.DAL.Plugins;
-
 namespace ZenvaNo.SaveTheDate
 {
 	public partial class DisclaimerPage : ContentPage, INotifyPropertyChanged

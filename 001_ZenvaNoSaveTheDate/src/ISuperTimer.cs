@@ -9,7 +9,7 @@ namespace ZenvaNo.SaveTheDate
         /// <param name="interval">Interval, in milliseconds, between ticks.</param>
         /// <param name="countdownFinishedEvent">Countdown finished event.</param>
         /// <param name="autoReset">If set to <c>true</c> auto reset the timer when the countdown finishes.</param>
-        void InitTimer(int interval, EventHandler countdownFinishedEvent, EventHandler upgradeDataEvent, bool autoReset);
+        void InitTimer(int interval, EventHandler countdownFinishedEvent, EventHandler upgradeDataEvent, bool autoReset = false);
 
         /// <summary>
         /// Starts the timer.

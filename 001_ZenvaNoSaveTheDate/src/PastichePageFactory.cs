@@ -45,9 +45,4 @@ namespace ZenvaNo.SaveTheDate
 			}
 		}
 	}
-
-	public interface IPastichePageFactory
-	{
-		View CreateBoundPage<TModel> ();
-	}
 }

@@ -1,8 +1,4 @@
-using ZenvaNo.SaveTheDate.Auth;
-using Plugin.Media.Abstractions;
 using PCLStorage;
-using Plugin.Contacts;
-using Plugin.Contacts.Abstractions;
 
 namespace ZenvaNo.SaveTheDate
 {

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace ZenvaNo.SaveTheDate
+{
+	/// <summary>
+	/// The view bound to ProfileListPageModel.
+	/// </summary>
+	public class ProfileListPage : ContentView
+	{
+	}
+}
