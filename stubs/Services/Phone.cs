@@ -41,6 +41,12 @@ namespace StandIn
 			}
 		}
 
+		/// <summary>Alarms set through AlarmManager: the device lists them (alarms) and makes one go off (fire k).</summary>
+		public static readonly List<Entry> Alarms = new List<Entry>();
+
+		/// <summary>Notifications posted through NotificationManager: the device taps one (open k).</summary>
+		public static readonly List<Entry> Notifications = new List<Entry>();
+
 		static readonly List<Request> _requests = new List<Request>();
 
 		/// <summary>Shows a request to the user; the device answers it later with <see cref="Answer"/>.</summary>
@@ -85,10 +91,21 @@ namespace StandIn
 			System.IO.Directory.CreateDirectory(DataDir);
 			System.IO.Directory.CreateDirectory(DriveDir);
 			lock (_requests) _requests.Clear();
+			lock (Alarms) Alarms.Clear();
+			lock (Notifications) Notifications.Clear();
 			TakeEvents();
 			Ui.Dispose();
 			Ui = new UiLoop();
 		}
+	}
+
+	/// <summary>An alarm or a posted notification: its id, what the device lists, what firing or tapping it does.</summary>
+	public class Entry
+	{
+		public int Id { get; set; }
+		public string Text { get; set; }
+		/// <summary>Runs on the UI thread when the alarm goes off or the notification is tapped.</summary>
+		public Action Act { get; set; }
 	}
 
 	/// <summary>One thing on screen that waits for the user: an alert, a picker, the camera, the contacts, the browser.</summary>
