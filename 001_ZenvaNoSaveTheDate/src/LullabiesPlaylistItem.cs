@@ -19,5 +19,16 @@ namespace ZenvaNo.SaveTheDate
                 _name = value;
             }
         }
+
+        /// <summary>
+        /// The name as the player lists it, not upper-cased.
+        /// </summary>
+        public string SongName
+        {
+            get
+            {
+                return _name;
+            }
+        }
     }
 }
