@@ -8,6 +8,7 @@ using Newtonsoft.Json.Linq;
 using ZenvaNo.SaveTheDate.Service;
 using Xamarin.Auth;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ZenvaNo.SaveTheDate.Droid.AccountService))]
 namespace ZenvaNo.SaveTheDate.Droid
 { 
     /// <summary>
@@ -83,7 +84,7 @@ namespace ZenvaNo.SaveTheDate.Droid
         {
             var refreshRequest = new Dictionary<string, string>();
             refreshRequest.Add("refresh_token", account.Properties["refresh_token"]);
-            refreshRequest.Add("client_id", "your-client-id.apps.googleusercontent.com");
+            refreshRequest.Add("client_id", App.googleClientId);
             refreshRequest.Add("client_secret", "");
             refreshRequest.Add("grant_type", "refresh_token");
 

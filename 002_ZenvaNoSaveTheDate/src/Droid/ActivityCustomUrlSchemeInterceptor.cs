@@ -15,7 +15,7 @@ namespace ZenvaNo.SaveTheDate.Droid
 	[IntentFilter(
 		new[] { Intent.ActionView },
 		Categories = new[] { Intent.CategoryDefault, Intent.CategoryBrowsable },
-		DataSchemes = new[] { "com.googleusercontent.apps.your-client-id" },
+		DataSchemes = new[] { "com.googleusercontent.apps.google-client-id" },
 		DataPath = "/oauth2redirect")]
     public class ActivityCustomUrlSchemeInterceptor : Activity
     {

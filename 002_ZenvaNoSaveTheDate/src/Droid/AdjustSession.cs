@@ -3,6 +3,7 @@ using Android.Util;
 using Com.Adjust.Sdk;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(ZenvaNo.SaveTheDate.Droid.AdjustSession))]
 namespace ZenvaNo.SaveTheDate.Droid
 {
 	class AdjustSession : IAdjustSession

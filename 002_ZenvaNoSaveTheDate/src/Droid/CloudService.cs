@@ -20,6 +20,7 @@ using Android.Net;
 using ZenvaNo.SaveTheDate.Service;
 using Environment = System.Environment;
 
+[assembly: Dependency(typeof(ZenvaNo.SaveTheDate.Droid.CloudService))]
 namespace ZenvaNo.SaveTheDate.Droid
 { 
     /// <summary>
@@ -44,7 +45,7 @@ namespace ZenvaNo.SaveTheDate.Droid
             {
                 ClientSecrets = new ClientSecrets
                 {
-                    ClientId = "your-client-id.apps.googleusercontent.com",
+                    ClientId = App.googleClientId,
                     ClientSecret = ""
                 }
             };

@@ -9,6 +9,7 @@ using ICSharpCode.SharpZipLib.Core;
 
 using SecureString = Java.Security.Spec.IKeySpec;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ZenvaNo.SaveTheDate.Droid.FileService))]
 namespace ZenvaNo.SaveTheDate.Droid
 {
     public class FileService : Service.IFileService

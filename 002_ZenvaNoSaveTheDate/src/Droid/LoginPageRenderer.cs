@@ -10,6 +10,7 @@ using Xamarin.Forms.Platform.Android;
 using Newtonsoft.Json.Linq;
 using Account = Xamarin.Auth.Account;
 
+[assembly: ExportRenderer(typeof(ZenvaNo.SaveTheDate.SocialLoginPage), typeof(ZenvaNo.SaveTheDate.Droid.LoginPageRenderer))]
 namespace ZenvaNo.SaveTheDate.Droid
 {
     /// <summary>
@@ -56,7 +57,7 @@ namespace ZenvaNo.SaveTheDate.Droid
 
             var activity = Context as Activity;
 
-            string clientID = "your-client-id.apps.googleusercontent.com", clientSecret = "";
+            string clientID = App.googleClientId, clientSecret = "";
 
            
             var auth = new OAuth2Authenticator(clientID,

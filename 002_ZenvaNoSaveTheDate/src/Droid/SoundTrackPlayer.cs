@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using ZenvaNo.SaveTheDate.Droid;
 
+[assembly: Dependency(typeof(SoundTrackPlayer))]
 namespace ZenvaNo.SaveTheDate.Droid
 {
     /// <summary>

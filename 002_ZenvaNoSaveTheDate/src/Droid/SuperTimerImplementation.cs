@@ -2,6 +2,7 @@ using System;
 using System.Timers;
 using static System.Timers.Timer;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ZenvaNo.SaveTheDate.Droid.SuperTimerImplementation))]
 namespace ZenvaNo.SaveTheDate.Droid
 {
     /// <summary>

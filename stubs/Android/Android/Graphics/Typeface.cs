@@ -3,7 +3,7 @@ using Android.Content.Res;
 
 namespace Android.Graphics
 {
-	public class Typeface
+	public partial class Typeface
 	{
 		Typeface(string asset) { Asset = asset; }
 

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Android.Graphics.Drawables
 {
-	public class Drawable
+	public partial class Drawable
 	{
 		/// <summary>Size in pixels on this screen.</summary>
 		public virtual int IntrinsicWidth { get; }
