@@ -4,14 +4,13 @@ using ZenvaNo.SaveTheDate.Droid;
 using Android.Graphics;
 using Android.Net;
 using Android.Media;
-using Android.Annotation;
 using Java.IO;
 using Android.Content;
 using System.Net.Http;
 using System.IO;
 using Uri = Android.Net.Uri;
 
-[assembly: Dependency(typeof(ImageResizer))]
+[assembly: Dependency(typeof(ZenvaNo.SaveTheDate.ImageResizer))]
 namespace ZenvaNo.SaveTheDate
 {
     public class ImageResizer : IImageResizer

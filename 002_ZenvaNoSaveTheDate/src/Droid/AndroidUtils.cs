@@ -1,7 +1,6 @@
 using Android.App;
 using Android.Content;
 using Android.Net;
-using Java.Io;
 using Xamarin.Auth;
 
 namespace ZenvaNo.SaveTheDate.Droid

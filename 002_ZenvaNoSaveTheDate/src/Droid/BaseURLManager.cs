@@ -2,7 +2,6 @@ using Android.Net;
 using Xamarin.Auth;
 using Android.Content;
 using Android.App;
-using Java.Io;
 
 [assembly: Xamarin.Forms.Dependency(typeof(ZenvaNo.SaveTheDate.Droid.BaseURLManager))]
 namespace ZenvaNo.SaveTheDate.Droid

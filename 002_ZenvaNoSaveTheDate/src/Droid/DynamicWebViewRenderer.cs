@@ -1,10 +1,9 @@
 using System;
 using System.Threading.Tasks;
 using Android.Graphics;
-using Android.Runtime;
 using Android.Views;
 using Android.Webkit;
-using ZenvaNo.SaveTheDate.Controls;
+using ZenvaNo.SaveTheDate;
 using ZenvaNo.SaveTheDate.Droid;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;

@@ -2,12 +2,11 @@ using System;
 using System.ComponentModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
-using ZenvaNo.SaveTheDate.Controls;
 using ZenvaNo.SaveTheDate.Droid;
 using System.IO;
 using Android.Graphics.Drawables;
 
-[assembly: ExportRenderer(typeof(ImageButton), typeof(ImageButtonRenderer))]
+[assembly: ExportRenderer(typeof(ZenvaNo.SaveTheDate.ImageButton), typeof(ImageButtonRenderer))]
 
 namespace ZenvaNo.SaveTheDate.Droid
 {

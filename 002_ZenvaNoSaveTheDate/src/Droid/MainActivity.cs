@@ -8,23 +8,13 @@ using Xamarin.Forms.Platform.Android;
 using System.IO;
 using System.Reflection;
 using Java.IO;
-using Java.Nio.Channels;
 using Google.Apis.Drive.v2;
 using ICSharpCode.SharpZipLib.Zip;
 using Google.Apis.Drive.v2.Data;
-using File = Java.IO.File;
-using Javax.Net.Ssl;
 using Android;
-using Android.Support.V4.Content;
-using Android.Support.V4.App;
 using Java.Util;
-using Plugin.CurrentActivity;
 using Flurry.Analytics;
-using static Android.Provider.MediaStore;
 using Android.Provider;
-using Android.App.Job;
-using Xamarin.Forms.Platform.Android.FastRenderers;
-using ZenvaNoSaveTheDate;
 
 namespace ZenvaNo.SaveTheDate.Droid
 {
