@@ -15,7 +15,7 @@ namespace ZenvaNo.SaveTheDate.Droid
 		public AdjustSession()
 		{
 			string environment = "production";
-			AdjustConfig config = new AdjustConfig(Application.Context, "YOUR_ADJUST_APP_TOKEN", environment);
+			AdjustConfig config = new AdjustConfig(Android.App.Application.Context, "YOUR_ADJUST_APP_TOKEN", environment);
 			config.SetSendInBackground(true);
 			Adjust.OnCreate(config);
 		}
