@@ -132,22 +132,4 @@ namespace Xamarin.Forms.Platform.Android
 		public VisualElement View { get; internal set; }
 		public global::Android.Views.View NativeView { get; internal set; }
 	}
-
-	/// <summary>The platform's part in layout: sizes of native views.</summary>
-	public static partial class Platform
-	{
-		/// <summary>Size of an element's native view; text and images are measured roughly.</summary>
-		public static SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint)
-		{
-			return new SizeRequest(new Size(Math.Min(widthConstraint, 100), Math.Min(heightConstraint, 40)));
-		}
-	}
-}
-
-namespace Android.Views
-{
-	public partial class View
-	{
-		public string ContentDescription { get; set; }
-	}
 }

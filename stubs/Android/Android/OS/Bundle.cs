@@ -16,5 +16,8 @@ namespace Android.OS
 		public int GetInt(string key, int defaultValue) => _values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
 		public string GetString(string key) => _values.TryGetValue(key, out var v) ? v as string : null;
 		public bool ContainsKey(string key) => _values.ContainsKey(key);
+
+		/// <summary>The values as "key=value, ..." (for the device's print of an intent).</summary>
+		public override string ToString() => string.Join(", ", System.Linq.Enumerable.Select(_values, p => p.Key + "=" + p.Value));
 	}
 }
