@@ -77,6 +77,23 @@ namespace StandIn
 			return true;
 		}
 
+		/// <summary>
+		/// Alarms set on the phone (filled by the AlarmManager stand-in). The device lists them with
+		/// `alarms` and `fire k` calls entry k's Run on the UI thread; Run removes the entry if it goes.
+		/// </summary>
+		public static List<Entry> Alarms { get; } = new List<Entry>();
+
+		/// <summary>
+		/// Posted notifications (filled by the NotificationManager stand-in). The device shows them
+		/// and `open k` calls entry k's Run on the UI thread; Run removes the entry if it goes.
+		/// </summary>
+		public static List<Entry> Notifications { get; } = new List<Entry>();
+
+		/// <summary>Raised on the UI thread when the device says the playing track ended (`end`); the MediaPlayer stand-in listens.</summary>
+		public static event Action TrackEnded;
+
+		public static void EndTrack() => TrackEnded?.Invoke();
+
 		/// <summary>Starts a fresh phone: new UI thread, no events, no open requests.</summary>
 		public static void Reset(string dataDir, string driveDir)
 		{
@@ -85,10 +102,20 @@ namespace StandIn
 			System.IO.Directory.CreateDirectory(DataDir);
 			System.IO.Directory.CreateDirectory(DriveDir);
 			lock (_requests) _requests.Clear();
+			lock (Alarms) Alarms.Clear();
+			lock (Notifications) Notifications.Clear();
+			TrackEnded = null;
 			TakeEvents();
 			Ui.Dispose();
 			Ui = new UiLoop();
 		}
+	}
+
+	/// <summary>An alarm or a notification: what the device shows for it and what happens when it goes off or is tapped.</summary>
+	public class Entry
+	{
+		public string Text { get; set; }
+		public Action Run { get; set; }
 	}
 
 	/// <summary>One thing on screen that waits for the user: an alert, a picker, the camera, the contacts, the browser.</summary>

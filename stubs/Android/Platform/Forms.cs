@@ -28,6 +28,18 @@ namespace Xamarin.Forms
 			ViewInitialized?.Invoke(view, new Xamarin.Forms.Platform.Android.ViewInitializedEventArgs { View = view, NativeView = nativeView });
 		}
 
+		/// <summary>A fresh phone: Forms forgets the last app (its context, handlers, messages and services).</summary>
+		internal static void Reset()
+		{
+			Context = null;
+			ViewInitialized = null;
+			IsInitialized = false;
+			Android.App.Application.Context = null;
+			Application.Current = null;
+			typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(MessagingCenter.Instance, null);
+			((System.Collections.IDictionary)typeof(DependencyService).GetField("DependencyImplementations", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+		}
+
 		public static void Init(Context activity, Bundle bundle)
 		{
 			Context = activity;

@@ -70,8 +70,12 @@ namespace StandIn
 		/// <summary>The activity in front, or null when the app is closed.</summary>
 		public static Android.App.Activity Top => _stack.LastOrDefault();
 
-		/// <summary>Forgets every activity (a fresh phone).</summary>
-		public static void Reset() => _stack.Clear();
+		/// <summary>A fresh phone: no activities, and Forms forgets the last app.</summary>
+		public static void Reset()
+		{
+			_stack.Clear();
+			Xamarin.Forms.Forms.Reset();
+		}
 
 		/// <summary>Starts the activity marked MainLauncher in the given assembly, with extra "Extra" when given.</summary>
 		public static void Launch(Assembly app, int? extra)
