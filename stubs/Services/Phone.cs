@@ -41,6 +41,17 @@ namespace StandIn
 			}
 		}
 
+		/// <summary>Alarms set through AlarmManager: the device lists them (alarms) and makes one go off (fire k).</summary>
+		public static readonly List<Entry> Alarms = new List<Entry>();
+
+		/// <summary>Notifications posted through NotificationManager: the device taps one (open k).</summary>
+		public static readonly List<Entry> Notifications = new List<Entry>();
+
+		/// <summary>Raised on the UI thread when the device says the playing track ended (end); the MediaPlayer stand-in listens.</summary>
+		public static event Action TrackEnded;
+
+		public static void EndTrack() => TrackEnded?.Invoke();
+
 		static readonly List<Request> _requests = new List<Request>();
 
 		/// <summary>Shows a request to the user; the device answers it later with <see cref="Answer"/>.</summary>
@@ -77,23 +88,6 @@ namespace StandIn
 			return true;
 		}
 
-		/// <summary>
-		/// Alarms set on the phone (filled by the AlarmManager stand-in). The device lists them with
-		/// `alarms` and `fire k` calls entry k's Run on the UI thread; Run removes the entry if it goes.
-		/// </summary>
-		public static List<Entry> Alarms { get; } = new List<Entry>();
-
-		/// <summary>
-		/// Posted notifications (filled by the NotificationManager stand-in). The device shows them
-		/// and `open k` calls entry k's Run on the UI thread; Run removes the entry if it goes.
-		/// </summary>
-		public static List<Entry> Notifications { get; } = new List<Entry>();
-
-		/// <summary>Raised on the UI thread when the device says the playing track ended (`end`); the MediaPlayer stand-in listens.</summary>
-		public static event Action TrackEnded;
-
-		public static void EndTrack() => TrackEnded?.Invoke();
-
 		/// <summary>Starts a fresh phone: new UI thread, no events, no open requests.</summary>
 		public static void Reset(string dataDir, string driveDir)
 		{
@@ -111,11 +105,13 @@ namespace StandIn
 		}
 	}
 
-	/// <summary>An alarm or a notification: what the device shows for it and what happens when it goes off or is tapped.</summary>
+	/// <summary>An alarm or a posted notification: its id, what the device lists, what firing or tapping it does.</summary>
 	public class Entry
 	{
+		public int Id { get; set; }
 		public string Text { get; set; }
-		public Action Run { get; set; }
+		/// <summary>Runs on the UI thread when the alarm goes off or the notification is tapped.</summary>
+		public Action Act { get; set; }
 	}
 
 	/// <summary>One thing on screen that waits for the user: an alert, a picker, the camera, the contacts, the browser.</summary>
