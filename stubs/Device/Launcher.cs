@@ -73,14 +73,14 @@ namespace StandIn.Device
 					case "photo": Answer("photo", Path.GetFullPath(line.Trim().Substring(6))); break;
 					case "contact": Answer("contact", arg); break;
 					case "back": OnUi(() => { if (Activities.Top == null) Phone.Event("app is closed"); else Activities.Top.OnBackPressed(); }); break;
-					case "end": OnUi(Phone.EndTrack); break;
+					case "end": OnUi(() => { if (!Android.Media.MediaPlayer.EndPlayingTrack()) Phone.Event("no track playing"); }); break;
 					case "alarms":
 						lock (Phone.Alarms)
 							for (var i = 0; i < Phone.Alarms.Count; i++) Phone.Event("alarm " + (i + 1) + ": " + Phone.Alarms[i].Text);
 						if (Phone.Alarms.Count == 0) Phone.Event("no alarms");
 						break;
-					case "fire": OnUi(() => Phone.Alarms[Number(arg) - 1].Run()); break;
-					case "open": OnUi(() => Phone.Notifications[Number(arg) - 1].Run()); break;
+					case "fire": OnUi(() => Phone.Alarms[Number(arg) - 1].Act()); break;
+					case "open": OnUi(() => Phone.Notifications[Number(arg) - 1].Act()); break;
 					case "wait": Thread.Sleep(TimeSpan.FromSeconds(double.Parse(arg))); break;
 					case "screen": break;
 					default: Phone.Event("unknown command: " + line); break;

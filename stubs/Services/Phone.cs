@@ -47,11 +47,6 @@ namespace StandIn
 		/// <summary>Notifications posted through NotificationManager: the device taps one (open k).</summary>
 		public static readonly List<Entry> Notifications = new List<Entry>();
 
-		/// <summary>Raised on the UI thread when the device says the playing track ended (end); the MediaPlayer stand-in listens.</summary>
-		public static event Action TrackEnded;
-
-		public static void EndTrack() => TrackEnded?.Invoke();
-
 		static readonly List<Request> _requests = new List<Request>();
 
 		/// <summary>Shows a request to the user; the device answers it later with <see cref="Answer"/>.</summary>
@@ -98,7 +93,6 @@ namespace StandIn
 			lock (_requests) _requests.Clear();
 			lock (Alarms) Alarms.Clear();
 			lock (Notifications) Notifications.Clear();
-			TrackEnded = null;
 			TakeEvents();
 			Ui.Dispose();
 			Ui = new UiLoop();

@@ -151,7 +151,7 @@ namespace StandIn
 				case Intent.ActionInsert: return "calendar insert: " + intent.Extras;
 				case Intent.ActionCall: return "call " + intent.Data;
 				case Intent.ActionView: return "browser opens " + intent.Data;
-				case "standin.browser": return "browser: sign-in " + intent.Data + " (ok signs in, cancel goes back)";
+				case "standin.browser": return "browser opens " + new Uri(intent.Data.ToString()).GetLeftPart(UriPartial.Path);
 				default: return "intent " + intent.Action + " " + intent.Data + " " + intent.Extras;
 			}
 		}
