@@ -20,13 +20,16 @@ namespace StandIn.Device
 					default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
 				}
 			}
+			// What the app writes to the console goes to the phone's log (standard error).
+			var screen = Console.Out;
+			Console.SetOut(Console.Error);
 			var handset = Launcher.Start(data, drive, extra);
-			Console.Write(handset.Screen());
+			screen.Write(handset.Screen());
 			string line;
 			while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
 			{
-				Console.WriteLine("> " + line);
-				Console.Write(handset.Command(line));
+				screen.WriteLine("> " + line);
+				screen.Write(handset.Command(line));
 			}
 			return 0;
 		}

@@ -41,7 +41,10 @@ namespace StandIn.Device
 				{
 					var item = items[i];
 					if (!Platform.Screen.Contains(item.Probe) || items.Skip(item.End + 1).Any(c => c.Covers && c.Rect.Contains(item.Probe)))
+					{
+						i = Acts(item.Element) ? item.End : i;
 						continue;
+					}
 					var line = Describe(item.Element);
 					if (line == null) continue;
 					text.Append(line + "\n");
@@ -91,11 +94,11 @@ namespace StandIn.Device
 				case View view when Tappable(view): return Number(element) + "tap: " + Texts(view) + name;
 				case Button button:
 					var image = (button as ZenvaNo.SaveTheDate.ImageButton)?.FileName ?? (button.ImageSource as FileImageSource)?.File;
-					var label = string.Join(" ", new[] { button.Text, image == null ? null : "(" + image + ")" }.Where(t => !string.IsNullOrEmpty(t)));
-					return (button.IsEnabled ? Number(element) : "") + "button " + label + name;
+					var label = string.Join(" ", new[] { "button", button.Text, image == null ? null : "(" + image + ")" }.Where(t => !string.IsNullOrEmpty(t)));
+					return (button.IsEnabled ? Number(element) : "") + label + name;
 				case Label l: return string.IsNullOrEmpty(l.Text) ? null : "label " + l.Text;
 				case Image i: return Image(i.Source) is string file ? "image " + file : null;
-				case Entry entry: return Number(element) + "entry \"" + entry.Text + "\"" + (string.IsNullOrEmpty(entry.Placeholder) ? "" : " (" + entry.Placeholder + ")") + name;
+				case Xamarin.Forms.Entry entry: return Number(element) + "entry \"" + entry.Text + "\"" + (string.IsNullOrEmpty(entry.Placeholder) ? "" : " (" + entry.Placeholder + ")") + name;
 				case Editor editor: return Number(element) + "editor \"" + editor.Text + "\"" + name;
 				case Switch toggle: return Number(element) + "switch " + (toggle.IsToggled ? "on" : "off") + name;
 				case DatePicker date: return Number(element) + "date " + date.Date.ToString("yyyy-MM-dd") + name;
@@ -164,8 +167,8 @@ namespace StandIn.Device
 					break;
 				case Switch toggle: toggle.IsToggled = !toggle.IsToggled; break;
 				case WebView web:
-					var view = (global::Android.Webkit.WebView)Platform.GetRenderer(web).View;
-					view.TapLink(view.FirstLink);
+					var page = (global::Android.Webkit.WebView)Platform.GetRenderer(web).View;
+					page.TapLink(page.FirstLink);
 					break;
 				case Row row: row.List.NotifyRowTapped(row.Index, row.Cell); break;
 				default: throw new ArgumentException("element " + n + " is not tapped; use type or date");
@@ -176,7 +179,7 @@ namespace StandIn.Device
 		{
 			switch (Target(n))
 			{
-				case Entry entry: entry.Text = text; break;
+				case Xamarin.Forms.Entry entry: entry.Text = text; break;
 				case Editor editor: editor.Text = text; break;
 				default: throw new ArgumentException("element " + n + " takes no text");
 			}

@@ -36,7 +36,7 @@ namespace Xamarin.Forms
 			IsInitialized = false;
 			Android.App.Application.Context = null;
 			Application.Current = null;
-			typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(MessagingCenter.Instance, null);
+			typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance).Invoke(MessagingCenter.Instance, null);
 			((System.Collections.IDictionary)typeof(DependencyService).GetField("DependencyImplementations", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		}
 
