@@ -87,7 +87,17 @@ namespace Xamarin.Forms.Platform.Android
 
 		public override AView View => (AView)Control ?? this;
 
-		protected void SetNativeControl(TNativeView control) => Control = control;
+		protected void SetNativeControl(TNativeView control)
+		{
+			Control = control;
+			control.Enabled = Element?.IsEnabled ?? true;
+		}
+
+		protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+		{
+			base.OnElementPropertyChanged(sender, e);
+			if (e.PropertyName == VisualElement.IsEnabledProperty.PropertyName && Control != null) Control.Enabled = Element.IsEnabled;
+		}
 	}
 
 	public class PageRenderer : VisualElementRenderer<Page>
@@ -122,7 +132,6 @@ namespace Xamarin.Forms.Platform.Android
 				Control.ClickListener = () => ((IButtonController)Element)?.SendClicked();
 			}
 			Control.Text = e.NewElement?.Text;
-			Control.Enabled = e.NewElement?.IsEnabled ?? true;
 		}
 
 		protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)

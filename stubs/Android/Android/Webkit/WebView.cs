@@ -38,7 +38,7 @@ namespace Android.Webkit
 		}
 
 		/// <summary>The page's text without its tags.</summary>
-		public string Text => Html == null ? Url : Regex.Replace(Regex.Replace(Html, "<[^>]*>", " "), @"\s+", " ").Trim();
+		public string Text => Html == null ? Url ?? "" : System.Net.WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(Html, "<[^>]*>", " "), @"\s+", " ").Trim());
 
 		/// <summary>The first link on the page, or null.</summary>
 		public string FirstLink => Html == null ? null : Regex.Match(Html, "href\\s*=\\s*[\"']([^\"']+)[\"']").Groups[1].Value is var link && link.Length > 0 ? link : null;
