@@ -3,6 +3,7 @@ using Android.Util;
 using Com.Adjust.Sdk;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(ZenvaNo.SaveTheDate.Droid.AdjustSession))]
 namespace ZenvaNo.SaveTheDate.Droid
 {
 	class AdjustSession : IAdjustSession
@@ -14,7 +15,7 @@ namespace ZenvaNo.SaveTheDate.Droid
 		public AdjustSession()
 		{
 			string environment = "production";
-			AdjustConfig config = new AdjustConfig(Application.Context, "YOUR_ADJUST_APP_TOKEN", environment);
+			AdjustConfig config = new AdjustConfig(Android.App.Application.Context, "YOUR_ADJUST_APP_TOKEN", environment);
 			config.SetSendInBackground(true);
 			Adjust.OnCreate(config);
 		}
