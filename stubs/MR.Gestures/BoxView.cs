@@ -24,7 +24,13 @@ namespace MR.Gestures
 		public ICommand UpCommand { get => (ICommand)GetValue(UpCommandProperty); set => SetValue(UpCommandProperty, value); }
 		public object UpCommandParameter { get => GetValue(UpCommandParameterProperty); set => SetValue(UpCommandParameterProperty, value); }
 
-		public void RaiseTapped() => Tapped?.Invoke(this, new TapEventArgs());
+		/// <summary>A tap: as under a finger, Down and Up come before Tapped.</summary>
+		public void RaiseTapped()
+		{
+			RaiseDown();
+			RaiseUp();
+			Tapped?.Invoke(this, new TapEventArgs());
+		}
 
 		public void RaiseDown()
 		{
