@@ -133,6 +133,8 @@ namespace ZenvaNo.SaveTheDate.Tests
 			Do("tap " + N("tap: schedule_listing_delete_icon.png"));
 			Assert.DoesNotContain("Travel", _screen);
 			Assert.Equal(new[] { "Flu" }, Stored().Vaccinations.Select(v => v.VaccinationName));
+			Do("tap " + N("button Done"));
+			Assert.DoesNotContain("schedule_listing_delete_icon", _screen);
 
 			Open();
 			Assert.DoesNotContain("Travel", _screen);
