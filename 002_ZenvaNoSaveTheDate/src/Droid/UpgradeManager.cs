@@ -150,11 +150,11 @@ namespace ZenvaNo.SaveTheDate.Droid
         }
 
         /// <summary>
-        /// Copies the old database to backup/immunisation.db in the phone's personal folder.
+        /// Copies the old database to backup/immunisation.db in the app's storage folder.
         /// </summary>
         public void CopyDatabaseToStorage()
         {
-            var folder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "backup");
+            var folder = Path.Combine(FileSystem.Current.LocalStorage.Path, "backup");
             Directory.CreateDirectory(folder);
             File.Copy(GetDatabasePath(), Path.Combine(folder, OldDatabaseName), true);
         }

@@ -1,0 +1,111 @@
+// Tests of moving profiles from the previous version's database on first launch: the old database
+// is made through the old table classes, the app is started and its disclaimer builds the upgrade.
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using SQLite;
+using StandIn;
+using Xamarin.Forms;
+using Xunit;
+using ZenvaNo.SaveTheDate.Droid;
+using Settings = ZenvaNo.SaveTheDate.Helpers.Settings;
+
+namespace ZenvaNo.SaveTheDate.Tests
+{
+	[Collection("Phone")]
+	public class UpgradeTests : IDisposable
+	{
+		readonly string _dir = Path.Combine(Path.GetTempPath(), "upgrade-tests-" + Guid.NewGuid().ToString("N"));
+
+		public UpgradeTests()
+		{
+			Phone.Reset(Path.Combine(_dir, "data"), Path.Combine(_dir, "drive"));
+		}
+
+		public void Dispose()
+		{
+			try { Directory.Delete(_dir, true); } catch (IOException) { }
+		}
+
+		static long JavaMillis(DateTime date) => new DateTimeOffset(date).ToUnixTimeMilliseconds();
+
+		/// <summary>
+		/// The previous version's database: two children, the first with a completed checkpoint and
+		/// one with an appointment, the second with one checkpoint.
+		/// </summary>
+		public static void MakeOldDatabase(string path)
+		{
+			using (var db = new SQLiteConnection(path))
+			{
+				db.CreateTable<schedule_table>();
+				db.CreateTable<immunisation_table_new>();
+				var mia = new schedule_table { name = "Mia", dob = JavaMillis(DateTime.Today.AddMonths(-2)), aboriginal = 1, postcode = 2000, doc_name = "Dr Lee", doc_phone_number = "0290001111" };
+				var tom = new schedule_table { name = "Tom", dob = JavaMillis(DateTime.Today.AddDays(-10)), postcode = 2150 };
+				db.Insert(mia);
+				db.Insert(tom);
+				db.Insert(new immunisation_table_new { immunisation_id = mia.id, name = "6 weeks", label = "6 weeks", days_since_birth = 42, leniency_days = 14, about_information = "Six-in-one", completed = 1, completed_date = DateTime.Today.AddDays(-18).ToString("dd/MM/yyyy"), notes = "no fever" });
+				db.Insert(new immunisation_table_new { immunisation_id = tom.id, name = "6 weeks", label = "6 weeks", days_since_birth = 42, leniency_days = 14 });
+				db.Insert(new immunisation_table_new { immunisation_id = mia.id, name = "4 months", label = "4 months", months_since_birth = 4, leniency_days = 14, doc_appt = 1, doc_appt_date = DateTime.Today.AddDays(30).ToString("dd/MM/yyyy") + " 09:30" });
+			}
+		}
+
+		App Launch()
+		{
+			App app = null;
+			Phone.Ui.Invoke(() =>
+			{
+				Forms.Init(new Android.App.Activity(), null);
+				app = new App();
+			});
+			return app;
+		}
+
+		[Fact]
+		public async Task FirstLaunchMovesTheOldProfiles()
+		{
+			MakeOldDatabase(new UpgradeManager().GetDatabasePath());
+			var app = Launch();
+
+			Assert.IsType<DisclaimerPage>(app.MainPage);
+			Assert.True(Settings.UpgradeSuccessful);
+			var profiles = (await new SQLiteDatabase().GetAll()).ToList();
+			Assert.Equal(new[] { "Mia", "Tom" }, profiles.Select(p => p.Name));
+			var mia = profiles[0];
+			Assert.Equal(DateTime.Today.AddMonths(-2), mia.DateOfBirth);
+			Assert.True(mia.IsAboriginal);
+			Assert.Equal("2000", mia.Postcode);
+			Assert.Equal("Dr Lee", mia.DoctorName);
+			Assert.Equal(AgeGroup.Child, mia.AgeGroup);
+			Assert.Equal(new[] { "6 weeks", "4 months" }, mia.AgeCheckpoints.Select(c => c.Name));
+			Assert.Equal(DateTime.Today.AddDays(-18), mia.AgeCheckpoints[0].CompletedDate);
+			Assert.Equal("no fever", mia.AgeCheckpoints[0].Notes);
+			Assert.Equal(DateTime.Today.AddDays(30).AddHours(9.5), mia.AgeCheckpoints[1].AppointmentDate);
+			Assert.Null(mia.AgeCheckpoints[1].CompletedDate);
+			Assert.Equal(4, mia.AgeCheckpoints[1].DueSinceBirthInMonths);
+			Assert.Single(profiles[1].AgeCheckpoints);
+			Assert.Contains("toast Moving 2 profiles from the previous version", Phone.TakeEvents());
+			Assert.True(File.Exists(Path.Combine(Phone.DataDir, "backup", "immunisation.db")));
+		}
+
+		[Fact]
+		public async Task ALaterStartMovesNothingAgain()
+		{
+			MakeOldDatabase(new UpgradeManager().GetDatabasePath());
+			Launch();
+			Assert.Equal(new[] { 1, 1, 0 }, new UpgradeManager().GetVersions());
+			Launch();
+			Assert.Equal(2, (await new SQLiteDatabase().GetAll()).Count());
+		}
+
+		[Fact]
+		public async Task FreshPhoneMovesNothing()
+		{
+			var app = Launch();
+			Assert.Equal(new[] { 0, 0, 0 }, new UpgradeManager().GetVersions());
+			Assert.False(File.Exists(new UpgradeManager().GetDatabasePath()));
+			Assert.False(Settings.UpgradeSuccessful);
+			Assert.Empty(await new SQLiteDatabase().GetAll());
+		}
+	}
+}
