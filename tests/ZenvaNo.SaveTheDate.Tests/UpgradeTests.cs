@@ -1,15 +1,14 @@
 // Tests of moving profiles from the previous version's database on first launch: the old database
-// is made through the old table classes, the app is started and its disclaimer builds the upgrade.
+// is made through the old table classes and the app is started on the device.
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using SQLite;
-using StandIn;
-using Xamarin.Forms;
+using StandIn.Device;
 using Xunit;
 using ZenvaNo.SaveTheDate.Droid;
-using Settings = ZenvaNo.SaveTheDate.Helpers.Settings;
 
 namespace ZenvaNo.SaveTheDate.Tests
 {
@@ -17,11 +16,6 @@ namespace ZenvaNo.SaveTheDate.Tests
 	public class UpgradeTests : IDisposable
 	{
 		readonly string _dir = Path.Combine(Path.GetTempPath(), "upgrade-tests-" + Guid.NewGuid().ToString("N"));
-
-		public UpgradeTests()
-		{
-			Phone.Reset(Path.Combine(_dir, "data"), Path.Combine(_dir, "drive"));
-		}
 
 		public void Dispose()
 		{
@@ -50,25 +44,34 @@ namespace ZenvaNo.SaveTheDate.Tests
 			}
 		}
 
-		App Launch()
+		Handset _phone;
+		string _screen;
+
+		string Data => Path.Combine(_dir, "data");
+
+		void Start() => _screen = (_phone = Launcher.Start(Data, Path.Combine(_dir, "drive"))).Screen();
+
+		void Do(string command) => _screen = _phone.Command(command);
+
+		/// <summary>Accepts the disclaimer and its first notice; the "What is new" notice is left open.</summary>
+		void Accept()
 		{
-			App app = null;
-			Phone.Ui.Invoke(() =>
-			{
-				Forms.Init(new Android.App.Activity(), null);
-				app = new App();
-			});
-			return app;
+			Do("tap " + Regex.Match(_screen, @"\[(\d+)\] button Accept").Groups[1].Value);
+			Do("ok");
 		}
 
 		[Fact]
 		public async Task FirstLaunchMovesTheOldProfiles()
 		{
-			MakeOldDatabase(new UpgradeManager().GetDatabasePath());
-			var app = Launch();
+			Directory.CreateDirectory(Data);
+			MakeOldDatabase(Path.Combine(Data, "immunisation.db"));
+			Start();
+			Assert.Contains("[device] toast Moving 2 profiles from the previous version", _screen);
+			Accept();
+			Assert.Contains("-- alert: What is new / This app has been updated based on user feedback. You can now", _screen);
+			Assert.Contains("Data from existing profiles has automatically migrated", _screen);
+			Do("ok");
 
-			Assert.IsType<DisclaimerPage>(app.MainPage);
-			Assert.True(Settings.UpgradeSuccessful);
 			var profiles = (await new SQLiteDatabase().GetAll()).ToList();
 			Assert.Equal(new[] { "Mia", "Tom" }, profiles.Select(p => p.Name));
 			var mia = profiles[0];
@@ -84,27 +87,31 @@ namespace ZenvaNo.SaveTheDate.Tests
 			Assert.Null(mia.AgeCheckpoints[1].CompletedDate);
 			Assert.Equal(4, mia.AgeCheckpoints[1].DueSinceBirthInMonths);
 			Assert.Single(profiles[1].AgeCheckpoints);
-			Assert.Contains("toast Moving 2 profiles from the previous version", Phone.TakeEvents());
-			Assert.True(File.Exists(Path.Combine(Phone.DataDir, "backup", "immunisation.db")));
+			Assert.True(File.Exists(Path.Combine(Data, "backup", "immunisation.db")));
 		}
 
 		[Fact]
 		public async Task ALaterStartMovesNothingAgain()
 		{
-			MakeOldDatabase(new UpgradeManager().GetDatabasePath());
-			Launch();
+			Directory.CreateDirectory(Data);
+			MakeOldDatabase(Path.Combine(Data, "immunisation.db"));
+			Start();
 			Assert.Equal(new[] { 1, 1, 0 }, new UpgradeManager().GetVersions());
-			Launch();
+			// Quit before accepting: the disclaimer, and with it the upgrade, comes again.
+			Start();
+			Assert.StartsWith("== DisclaimerPage", _screen);
+			Assert.DoesNotContain("PROFILE MIGRATE", _screen);
 			Assert.Equal(2, (await new SQLiteDatabase().GetAll()).Count());
 		}
 
 		[Fact]
 		public async Task FreshPhoneMovesNothing()
 		{
-			var app = Launch();
+			Start();
 			Assert.Equal(new[] { 0, 0, 0 }, new UpgradeManager().GetVersions());
+			Accept();
+			Assert.Contains("-- alert: What is new / This app has been updated based on user feedback. Some users with older versions", _screen);
 			Assert.False(File.Exists(new UpgradeManager().GetDatabasePath()));
-			Assert.False(Settings.UpgradeSuccessful);
 			Assert.Empty(await new SQLiteDatabase().GetAll());
 		}
 	}
