@@ -130,6 +130,7 @@ namespace StandIn
 		readonly BlockingCollection<(SendOrPostCallback, object)> _queue = new BlockingCollection<(SendOrPostCallback, object)>();
 		readonly Thread _thread;
 		int _busy;
+		int _outside;
 		long _lastWork = DateTime.UtcNow.Ticks;
 
 		/// <summary>Exceptions that escaped work on the UI thread.</summary>
@@ -192,10 +193,25 @@ namespace StandIn
 			while (DateTime.UtcNow < end)
 			{
 				var quiet = (DateTime.UtcNow.Ticks - Interlocked.Read(ref _lastWork)) / TimeSpan.TicksPerMillisecond;
-				if (_queue.Count == 0 && Volatile.Read(ref _busy) == 0 && quiet >= quietMs)
+				if (_queue.Count == 0 && Volatile.Read(ref _busy) == 0 && Volatile.Read(ref _outside) == 0 && quiet >= quietMs)
 					return;
 				Thread.Sleep(20);
 			}
+		}
+
+		/// <summary>Runs a request to an outside service on a worker thread, as the network does; the idle wait waits for it too.</summary>
+		public System.Threading.Tasks.Task<T> Outside<T>(Func<T> request)
+		{
+			Interlocked.Increment(ref _outside);
+			return System.Threading.Tasks.Task.Run(() =>
+			{
+				try { return request(); }
+				finally
+				{
+					Interlocked.Exchange(ref _lastWork, DateTime.UtcNow.Ticks);
+					Interlocked.Decrement(ref _outside);
+				}
+			});
 		}
 
 		public void Dispose() => _queue.CompleteAdding();

@@ -71,7 +71,7 @@ namespace Google.Apis.Drive.v2
 			public Task<File> ExecuteAsync() => Drive.Run(() => Drive.Read(_id));
 
 			/// <summary>Writes the file's content to stream; the outcome is reported through MediaDownloader.</summary>
-			public Task<IDownloadProgress> DownloadAsync(Stream stream) => Task.Run(() =>
+			public Task<IDownloadProgress> DownloadAsync(Stream stream) => Phone.Ui.Outside(() =>
 			{
 				Progress progress;
 				try
@@ -126,7 +126,7 @@ namespace Google.Apis.Drive.v2
 
 			internal abstract File Store(byte[] content, string contentType);
 
-			public Task<IUploadProgress> UploadAsync() => Task.Run(() =>
+			public Task<IUploadProgress> UploadAsync() => Phone.Ui.Outside(() =>
 			{
 				try
 				{
@@ -196,7 +196,7 @@ namespace Google.Apis.Drive.v2
 	static class Drive
 	{
 		/// <summary>Runs a request on a worker thread, as the network would.</summary>
-		public static Task<T> Run<T>(Func<T> request) => Task.Run(() => Reach(request));
+		public static Task<T> Run<T>(Func<T> request) => Phone.Ui.Outside(() => Reach(request));
 
 		/// <summary>Runs a request here; a folder that cannot be reached fails it.</summary>
 		public static T Reach<T>(Func<T> request)

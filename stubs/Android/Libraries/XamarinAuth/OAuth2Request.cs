@@ -19,7 +19,7 @@ namespace Xamarin.Auth
 			_parameters = parameters ?? new Dictionary<string, string>();
 		}
 
-		public Task<Response> GetResponseAsync() => Task.Run(() =>
+		public Task<Response> GetResponseAsync() => Phone.Ui.Outside(() =>
 		{
 			if (_method == "GET")
 				return new Response(SignInService.UserInfo());
