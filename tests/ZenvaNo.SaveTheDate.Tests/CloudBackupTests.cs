@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using StandIn;
 using StandIn.Device;
@@ -65,7 +66,7 @@ namespace ZenvaNo.SaveTheDate.Tests
 		}
 
 		[Fact]
-		public void ProfileChangesUploadTheEncryptedBackup()
+		public async Task ProfileChangesUploadTheEncryptedBackup()
 		{
 			SignedInPhone("a");
 			var amy = Amy();
@@ -78,13 +79,90 @@ namespace ZenvaNo.SaveTheDate.Tests
 			Assert.Equal((string)backup["id"], Stored().Properties["file_id"]);
 			var content = File.ReadAllText(Path.Combine(Drive, (string)backup["id"]));
 			Assert.DoesNotContain("Amy", content);
-			Assert.Contains("\"Name\":\"Amy\"", new FileService().Decrypt(content).Result);
+			Assert.Contains("\"Name\":\"Amy\"", await new FileService().Decrypt(content));
 
 			amy.AgeCheckpoints[0].CompletedDate = new DateTime(2024, 1, 2);
 			Save(amy);
 			Assert.Equal(2, DriveFiles().Count);
 			content = File.ReadAllText(Path.Combine(Drive, (string)backup["id"]));
-			Assert.Contains("\"CompletedDate\":\"2024-01-02", new FileService().Decrypt(content).Result);
+			Assert.Contains("\"CompletedDate\":\"2024-01-02", await new FileService().Decrypt(content));
+		}
+
+		[Fact]
+		public void NewPhoneRestoresTheBackup()
+		{
+			SignedInPhone("a");
+			var amy = Amy();
+			amy.AgeCheckpoints[0].CompletedDate = new DateTime(2024, 1, 2);
+			Save(amy);
+
+			SignedInPhone("b");
+			var restored = Profiles().Single();
+			Assert.Equal("Amy", restored.Name);
+			Assert.Equal(amy.AgeCheckpoints.Select(c => c.Name), restored.AgeCheckpoints.Select(c => c.Name));
+			Assert.Equal(new DateTime(2024, 1, 2), restored.AgeCheckpoints[0].CompletedDate);
+			Assert.Equal("Travel", restored.Vaccinations.Single().VaccinationName);
+		}
+
+		/// <summary>A phone with no profiles uploads nothing; one with profiles replaces the drive's backup with its own.</summary>
+		[Fact]
+		public async Task OnlyAPhoneWithProfilesUploads()
+		{
+			SignedInPhone("a");
+			Assert.Equal(new[] { App.folderName }, DriveFiles().Select(f => (string)f["title"]));
+			Save(Amy());
+			var backupId = Stored().Properties["file_id"];
+
+			Phone.Reset(Path.Combine(_dir, "b"), Drive);
+			await new SQLiteDatabase().Save(new Profile { Name = "Ben", DateOfBirth = new DateTime(2023, 1, 1) }, false);
+			SignedInPhone("b");
+			Assert.Equal("Ben", Profiles().Single().Name);
+			Assert.Equal(backupId, Stored().Properties["file_id"]);
+			Assert.Equal(2, DriveFiles().Count);
+			var backup = await new FileService().Decrypt(File.ReadAllText(Path.Combine(Drive, backupId)));
+			Assert.Contains("\"Name\":\"Ben\"", backup);
+			Assert.DoesNotContain("Amy", backup);
+		}
+
+		[Fact]
+		public async Task StartWithAnExpiredTokenRefreshesItAndBacksUp()
+		{
+			SignedInPhone("a");
+			var amy = Amy();
+			Save(amy);
+			var account = Stored();
+			account.Properties["expiration_date"] = DateTime.Now.AddMinutes(-1).ToString();
+			AccountStore.Create(null).Save(account, App.appName);
+			amy.Name = "Amelia";
+			await new SQLiteDatabase().Save(amy, false);
+
+			_phone = Launcher.Start(Path.Combine(_dir, "a"), Drive);
+			Assert.Contains("[device] sign-in: token refreshed", _phone.Screen());
+			Assert.NotEqual(account.Properties["access_token"], Stored().Properties["access_token"]);
+			Assert.True(Convert.ToDateTime(Stored().Properties["expiration_date"]) > DateTime.Now);
+			var backup = File.ReadAllText(Path.Combine(Drive, Stored().Properties["file_id"]));
+			Assert.Contains("\"Name\":\"Amelia\"", await new FileService().Decrypt(backup));
+		}
+
+		[Fact]
+		public void UnreachableDriveEndsTheLoadingIndicator()
+		{
+			SignedInPhone("a");
+			Save(Amy());
+			Directory.Delete(Drive, true);
+			File.WriteAllText(Drive, "");
+			var shown = new List<bool>();
+			var listener = new object();
+			Xamarin.Forms.MessagingCenter.Subscribe<string, bool>(listener, "Home_ShowLoading", (sender, show) => shown.Add(show));
+
+			Phone.Ui.Invoke(() => ((App)Xamarin.Forms.Application.Current).LoadPage());
+			Do("screen");
+			Assert.True(shown.First());
+			Assert.False(shown.Last());
+			Assert.DoesNotContain("\nbusy\n", _screen);
+			Tap("gesture area");
+			Tap("Profile #ProfilesPullDownNav");
+			Assert.Contains("label Profile", _screen);
 		}
 	}
 }
