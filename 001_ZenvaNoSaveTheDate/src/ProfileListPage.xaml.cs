@@ -16,9 +16,9 @@ namespace ZenvaNo.SaveTheDate
 			Analytics.LogPageViewEvent(Analytics.PageViewEvents.PROFILELIST_PAGEVIEW);
 		}
 
-		void OnItemTapped(object sender, ItemTappedEventArgs e)
+		void OnProfileTapped(object sender, System.EventArgs e)
 		{
-			((ProfileListPageModel)BindingContext).OpenProfileCommand.Execute(e.Item);
+			((ProfileListPageModel)BindingContext).OpenProfileCommand.Execute(((View)sender).BindingContext);
 		}
 	}
 }
