@@ -14,6 +14,8 @@ namespace StandIn.Device
 		public static Handset Start(string dataDir, string driveDir, int? extra = null)
 		{
 			Environment.SetEnvironmentVariable("HOME", Path.GetFullPath(dataDir));
+			// .NET on Linux takes the personal folder from the XDG documents folder, not HOME itself.
+			Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Path.GetFullPath(dataDir));
 			Phone.Reset(dataDir, driveDir);
 			var handset = new Handset();
 			Phone.Ui.Invoke(() =>

@@ -79,6 +79,8 @@ namespace ZenvaNo.SaveTheDate.Tests
 			Assert.Equal((string)backup["id"], Stored().Properties["file_id"]);
 			var content = File.ReadAllText(Path.Combine(Drive, (string)backup["id"]));
 			Assert.DoesNotContain("Amy", content);
+			// What was uploaded is the backup file in the phone's personal folder.
+			Assert.Equal(content, File.ReadAllText(Path.Combine(_dir, "a", App.backupFileName)));
 			Assert.Contains("\"Name\":\"Amy\"", await new FileService().Decrypt(content));
 
 			amy.AgeCheckpoints[0].CompletedDate = new DateTime(2024, 1, 2);
