@@ -99,6 +99,9 @@ namespace ZenvaNo.SaveTheDate.Tests
 			Save(amy);
 
 			SignedInPhone("b");
+			Tap("gesture area");
+			Tap("Profile #ProfilesPullDownNav");
+			Assert.Contains("Amy CHILD", _screen);
 			var restored = Profiles().Single();
 			Assert.Equal("Amy", restored.Name);
 			Assert.Equal(amy.AgeCheckpoints.Select(c => c.Name), restored.AgeCheckpoints.Select(c => c.Name));
