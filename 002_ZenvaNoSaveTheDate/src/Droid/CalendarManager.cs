@@ -4,6 +4,7 @@ using Android.Provider;
 using Xamarin.Forms;
 using Java.Util;
 
+[assembly: Dependency(typeof(ZenvaNo.SaveTheDate.Droid.CalendarManager))]
 namespace ZenvaNo.SaveTheDate.Droid
 {
     /// <summary>
