@@ -4,7 +4,6 @@ using Android.Content;
 using Android.App;
 using Java.Io;
 
-[assembly: Xamarin.Forms.Dependency(typeof(ZenvaNo.SaveTheDate.Droid.BaseURLManager))]
 namespace ZenvaNo.SaveTheDate.Droid
 {
     public class BaseURLManager : IBaseURL

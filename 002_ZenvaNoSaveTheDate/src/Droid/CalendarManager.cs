@@ -4,7 +4,6 @@ using Android.Provider;
 using Xamarin.Forms;
 using Java.Util;
 
-[assembly: Dependency(typeof(ZenvaNo.SaveTheDate.Droid.CalendarManager))]
 namespace ZenvaNo.SaveTheDate.Droid
 {
     /// <summary>

@@ -3,7 +3,6 @@ using Android.Content;
 using Android.Net;
 using Xamarin.Forms;
 
-[assembly: Dependency(typeof(ZenvaNo.SaveTheDate.Droid.CallManager))]
 namespace ZenvaNo.SaveTheDate.Droid
 {
     public class CallManager : ICallManager

@@ -7,7 +7,6 @@ using Android.Content;
 using Android.Util;
 using Android.App;
 
-[assembly: Dependency(typeof(ZenvaNo.SaveTheDate.Droid.MyDateTimePicker))]
 namespace ZenvaNo.SaveTheDate.Droid
 {
     public class MyDateTimePicker : IDateTimePicker
