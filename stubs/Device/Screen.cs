@@ -22,6 +22,7 @@ namespace StandIn.Device
 			public Point Probe;
 			public int End;
 			public bool Covers;
+			public ScrollView Scroll;
 		}
 
 		public string Print()
@@ -40,7 +41,7 @@ namespace StandIn.Device
 				for (var i = 0; i < items.Count; i++)
 				{
 					var item = items[i];
-					if (!Platform.Screen.Contains(item.Probe) || items.Skip(item.End + 1).Any(c => c.Covers && c.Rect.Contains(item.Probe)))
+					if (!Platform.Screen.Contains(item.Probe) || items.Skip(item.End + 1).Any(c => c.Covers && c.Rect.Contains(item.Scroll != null && c.Scroll == item.Scroll ? item.Rect.Center : item.Probe)))
 					{
 						i = Acts(item.Element) ? item.End : i;
 						continue;
@@ -58,19 +59,20 @@ namespace StandIn.Device
 			return text.ToString();
 		}
 
-		/// <summary>Visible elements in tree order with their place on screen; inside a scroll view the scroll view's place counts.</summary>
-		static void Collect(VisualElement element, Point origin, Point? scrollProbe, List<Item> items)
+		/// <summary>Visible elements in tree order with their place on screen; inside a scroll view the scroll view's place counts
+		/// (what covers them inside the same scroll view covers them at their own place).</summary>
+		static void Collect(VisualElement element, Point origin, Point? scrollProbe, List<Item> items, ScrollView scroller = null)
 		{
 			if (!element.IsVisible || element.Opacity <= 0) return;
 			var rect = new Rectangle(origin.X + element.X + element.TranslationX, origin.Y + element.Y + element.TranslationY, element.Width, element.Height);
-			var item = new Item { Element = element, Rect = rect, Probe = scrollProbe ?? rect.Center };
+			var item = new Item { Element = element, Rect = rect, Probe = scrollProbe ?? rect.Center, Scroll = scroller };
 			item.Covers = element.BackgroundColor.A >= 1 || (element is Image image && image.Aspect == Aspect.Fill && image.Source != null);
 			items.Add(item);
 			var probe = element is ScrollView ? item.Probe : scrollProbe;
 			var inner = element is ScrollView scroll ? new Point(rect.X - scroll.ScrollX, rect.Y - scroll.ScrollY) : rect.Location;
 			IEnumerable<Element> children = element is IPageContainer<Page> container ? new[] { container.CurrentPage } : ((IElementController)element).LogicalChildren;
 			foreach (var child in children.OfType<VisualElement>())
-				Collect(child, inner, probe, items);
+				Collect(child, inner, probe, items, element as ScrollView ?? scroller);
 			item.End = items.Count - 1;
 		}
 
