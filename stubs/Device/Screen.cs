@@ -187,7 +187,14 @@ namespace StandIn.Device
 			}
 		}
 
-		public void Date(int n, DateTime date) => ((DatePicker)Target(n)).Date = date;
+		/// <summary>As a tap on a phone, the picker's dialog opens (focus), the date is chosen, the dialog closes.</summary>
+		public void Date(int n, DateTime date)
+		{
+			var picker = (DatePicker)Target(n);
+			picker.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+			picker.Date = date;
+			picker.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+		}
 
 		public void Pan(int n, double dy) => ((MR.Gestures.BoxView)Target(n)).RaisePan(dy);
 	}
