@@ -28,6 +28,18 @@ namespace Xamarin.Forms
 			ViewInitialized?.Invoke(view, new Xamarin.Forms.Platform.Android.ViewInitializedEventArgs { View = view, NativeView = nativeView });
 		}
 
+		/// <summary>A fresh phone: Forms forgets the last app (its context, handlers, messages and services).</summary>
+		internal static void Reset()
+		{
+			Context = null;
+			ViewInitialized = null;
+			IsInitialized = false;
+			Android.App.Application.Context = null;
+			Application.Current = null;
+			typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance).Invoke(MessagingCenter.Instance, null);
+			((System.Collections.IDictionary)typeof(DependencyService).GetField("DependencyImplementations", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+		}
+
 		public static void Init(Context activity, Bundle bundle)
 		{
 			Context = activity;
@@ -131,23 +143,5 @@ namespace Xamarin.Forms.Platform.Android
 	{
 		public VisualElement View { get; internal set; }
 		public global::Android.Views.View NativeView { get; internal set; }
-	}
-
-	/// <summary>The platform's part in layout: sizes of native views.</summary>
-	public static partial class Platform
-	{
-		/// <summary>Size of an element's native view; text and images are measured roughly.</summary>
-		public static SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint)
-		{
-			return new SizeRequest(new Size(Math.Min(widthConstraint, 100), Math.Min(heightConstraint, 40)));
-		}
-	}
-}
-
-namespace Android.Views
-{
-	public partial class View
-	{
-		public string ContentDescription { get; set; }
 	}
 }
