@@ -41,7 +41,7 @@ namespace Android.Graphics.Drawables
 
 namespace Android
 {
-	public static class Resource
+	public static partial class Resource
 	{
 		public static class Attribute
 		{

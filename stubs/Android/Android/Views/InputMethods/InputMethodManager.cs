@@ -46,7 +46,7 @@ namespace Android.Content
 	{
 		public const string InputMethodService = "input_method";
 
-		public Java.Lang.Object GetSystemService(string name) => name == InputMethodService ? new InputMethodManager() : null;
+		public Java.Lang.Object GetSystemService(string name) => name == InputMethodService ? new InputMethodManager() : AlarmOrNotificationService(name);
 	}
 }
 
