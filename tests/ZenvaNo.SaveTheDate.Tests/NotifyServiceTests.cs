@@ -1,0 +1,190 @@
+// Tests of the reminders: NotifyService's rules, with the alarms read back from the phone, and the
+// jobs of the reminders on the device (an alarm goes off, its notification is tapped, the app
+// opens on that profile).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Newtonsoft.Json;
+using StandIn;
+using StandIn.Device;
+using Xunit;
+using Settings = ZenvaNo.SaveTheDate.Helpers.Settings;
+
+namespace ZenvaNo.SaveTheDate.Tests
+{
+	[Collection("Phone")]
+	public class NotifyServiceTests : IDisposable
+	{
+		readonly string _dir = Path.Combine(Path.GetTempPath(), "notify-" + Guid.NewGuid().ToString("N"));
+		readonly Handset _phone;
+		readonly SQLiteDatabase _db;
+
+		public NotifyServiceTests()
+		{
+			_phone = Launcher.Start(Path.Combine(_dir, "data"), Path.Combine(_dir, "drive"));
+			_db = new SQLiteDatabase();
+		}
+
+		public void Dispose()
+		{
+			try { Directory.Delete(_dir, true); } catch (IOException) { }
+		}
+
+		static DateTime Today => DateTime.Today;
+
+		/// <summary>A stored profile with its schedule's checkpoints (copies), its reminders ensured.</summary>
+		Profile Save(string name, AgeGroup group, DateTime born, DateTime? pregnantDue = null, params string[] extraCheckpoints)
+		{
+			var profile = new Profile { Name = name, AgeGroup = group, DateOfBirth = born, IsPregnant = pregnantDue != null, PregnantDueDate = pregnantDue };
+			var checkpoints = (ApplicationBag.GetAgeCheckPoints(group, group == AgeGroup.Adult && profile.IsPregnant) ?? new List<AgeCheckpoint>())
+				.Concat(ApplicationBag.GetAgeCheckPoints(AgeGroup.Adult, true).Where(c => extraCheckpoints.Contains(c.Name)));
+			profile.AgeCheckpoints.AddRange(checkpoints.Select(c => JsonConvert.DeserializeObject<AgeCheckpoint>(JsonConvert.SerializeObject(c))));
+			_db.Save(profile, false).Wait();
+			NotifyService.Ensure(profile);
+			return profile;
+		}
+
+		/// <summary>The alarms of one of the person's checkpoints, as days from today; each goes off at 8am.</summary>
+		static int[] Days(string name, string checkpoint)
+		{
+			var title = name + "'s " + checkpoint + " vaccination";
+			lock (Phone.Alarms)
+			{
+				var times = Phone.Alarms.Where(a => a.Text.Substring(17).StartsWith(title))
+					.Select(a => DateTime.ParseExact(a.Text.Substring(0, 16), "yyyy-MM-dd HH:mm", null)).ToList();
+				Assert.All(times, t => Assert.Equal(8, t.Hour));
+				Assert.All(times, t => Assert.True(t > DateTime.Now));
+				return times.Select(t => (t.Date - Today).Days).OrderBy(d => d).ToArray();
+			}
+		}
+
+		/// <summary>The days of reminders still to come; today's is gone after 8am.</summary>
+		static int[] ToCome(params int[] days) => days.Where(d => Today.AddDays(d).AddHours(8) > DateTime.Now).ToArray();
+
+		/// <summary>The checkpoint page as the schedule opens it, with the due date counted from today.</summary>
+		AgeCheckpointPageModel OpenCheckpoint(Profile profile, string checkpoint)
+		{
+			var stored = _db.GetProfile(profile.Id).Result;
+			var model = new AgeCheckpointPageModel(_db);
+			Phone.Ui.Invoke(() =>
+			{
+				var details = new ScheduleDetailsPageModel(_db);
+				details.Load(profile.Id).Wait();
+				var opened = stored.AgeCheckpoints.First(c => c.Name == checkpoint);
+				opened.DueIn = details.AgeCheckpoints.First(i => i.AgeCheckpoint.Name == checkpoint).AgeCheckpoint.DueIn;
+				model.Load(new AgeCheckpointParams(stored, null, opened), null).Wait();
+			});
+			return model;
+		}
+
+		[Fact]
+		public void ChildBornTenDaysAgoGetsRemindersTheCheckpointPageCountsTo()
+		{
+			var sam = Save("Sam", AgeGroup.Child, Today.AddDays(-10));
+			var screen = _phone.Command("alarms");
+			Assert.Contains("[device] alarm 1: " + Today.AddDays(4).ToString("yyyy-MM-dd") + " 08:00 Sam's Birth vaccination", screen);
+
+			// 6 weeks is due in 32 days: the page counts 18 days to the reminder two weeks before.
+			Assert.Equal(new[] { 18, 27, 46, 47, 53, 60 }, Days("Sam", "6 weeks"));
+			var page = OpenCheckpoint(sam, "6 weeks");
+			Assert.Equal("Next reminder in", page.ReminderPrefix);
+			Assert.Equal("18 days", page.ReminderText);
+		}
+
+		[Fact]
+		public void OverdueRemindersCountFromTheLenientDueDate()
+		{
+			// Birth was due 15 days ago with 7 days of leniency: of the reminders on the lenient
+			// date, a day, a week and two weeks after it, only the last is still to come.
+			Save("Amy", AgeGroup.Child, Today.AddDays(-15));
+			Assert.Equal(new[] { 6 }, Days("Amy", "Birth"));
+			// 12 months has a month of leniency, counted as 30 days.
+			var due = (Today.AddDays(-15).AddMonths(12) - Today).Days;
+			Assert.Equal(new[] { due - 14, due - 5, due + 30, due + 31, due + 37, due + 44 }, Days("Amy", "12 months"));
+		}
+
+		[Fact]
+		public void MarkingACheckpointCompletedRemovesOnlyItsReminders()
+		{
+			var sam = Save("Sam", AgeGroup.Child, Today.AddDays(-10));
+			var others = Days("Sam", "4 months");
+			var left = Phone.Alarms.Count - Days("Sam", "6 weeks").Length;
+			var page = OpenCheckpoint(sam, "6 weeks");
+			Phone.Ui.Invoke(() => page.ToggleIsCompleted.Execute(null));
+			// Ensure runs in the background: all of Sam's reminders go, then the set comes back.
+			for (var i = 0; i < 100 && !(Days("Sam", "6 weeks").Length == 0 && Phone.Alarms.Count == left); i++)
+				Thread.Sleep(50);
+
+			Assert.Empty(Days("Sam", "6 weeks"));
+			Assert.Equal(others, Days("Sam", "4 months"));
+			Assert.Equal(new[] { 4, 11 }, Days("Sam", "Birth"));
+		}
+
+		[Fact]
+		public void AnAppointmentDropsTheRemindersBeforeTheDueDate()
+		{
+			var sam = Save("Sam", AgeGroup.Child, Today.AddDays(-10));
+			sam.AgeCheckpoints.First(c => c.Name == "6 weeks").AppointmentDate = Today.AddDays(30);
+			NotifyService.Ensure(sam);
+			Assert.Equal(new[] { 46, 47, 53, 60 }, Days("Sam", "6 weeks"));
+		}
+
+		[Fact]
+		public void TappingAFiredReminderOpensThatProfile()
+		{
+			Save("Amy", AgeGroup.Child, Today.AddDays(-100));
+			Save("Sam", AgeGroup.Child, Today.AddDays(-10));
+			Settings.DisclaimerAccepted = true;
+
+			var screen = _phone.Command("fire 1");
+			Assert.Contains("[device] alarm went off: ", screen);
+			Assert.Contains("[device] notification 1: Amy's ", screen);
+			screen = _phone.Command("open 1");
+			Assert.StartsWith("== ChromePage", screen);
+			Assert.Contains("AMY'S", screen);
+			Assert.DoesNotContain("SAM'S", screen);
+			lock (Phone.Notifications) Assert.Empty(Phone.Notifications);
+		}
+
+		[Fact]
+		public void PregnancyRemindersComeWeekly()
+		{
+			// Due in 12 weeks: the flu checkpoint's leniency runs to the due date, whooping
+			// cough's to 4 weeks from now.
+			Save("Ann", AgeGroup.Adult, Today.AddYears(-30), Today.AddDays(84));
+			Assert.Equal(ToCome(0, 7, 14, 21, 28, 35, 42, 49, 56, 63, 70, 77, 84), Days("Ann", "Influenza"));
+			Assert.Equal(ToCome(0, 7, 14, 21, 28), Days("Ann", "Whooping cough"));
+		}
+
+		[Fact]
+		public void AnAdolescentIsRemindedOnlyOfPregnancyCheckpoints()
+		{
+			Save("Zoe", AgeGroup.Adolescent, Today.AddYears(-12).AddDays(30), Today.AddDays(84), "Whooping cough");
+			Assert.Empty(Days("Zoe", "Year 7"));
+			Assert.Equal(ToCome(0, 7, 14, 21, 28), Days("Zoe", "Whooping cough"));
+		}
+
+		[Fact]
+		public void RemovingAProfileRemovesOnlyItsReminders()
+		{
+			var amy = Save("Amy", AgeGroup.Child, Today.AddDays(-100));
+			Save("Sam", AgeGroup.Child, Today.AddDays(-10));
+			Assert.Contains("Amy's", _phone.Command("alarms"));
+			NotifyService.Remove(amy);
+			var screen = _phone.Command("alarms");
+			Assert.DoesNotContain("Amy's", screen);
+			Assert.Contains("Sam's 6 weeks vaccination", screen);
+		}
+
+		[Fact]
+		public void TheSoundTrackHasAnOngoingNotification()
+		{
+			NotifyService.CreateLullabyNotification("lullaby 1");
+			lock (Phone.Notifications) Assert.Equal("Now playing — lullaby 1 (ongoing)", Phone.Notifications.Single().Text);
+			NotifyService.DeleteLullabyNotification("lullaby 1");
+			lock (Phone.Notifications) Assert.Empty(Phone.Notifications);
+		}
+	}
+}
