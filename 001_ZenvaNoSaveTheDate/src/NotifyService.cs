@@ -126,13 +126,6 @@ namespace ZenvaNo.SaveTheDate
 		}
 
 		/// <summary>
-		/// Removes the reminders of this profile's checkpoints.
-		/// </summary>
-		public static void Remove(Profile profile)
-		{
-		}
-
-		/// <summary>
 		/// Shows the notification of the sound track now playing.
 		/// </summary>
 		public static void CreateLullabyNotification(string songName)
