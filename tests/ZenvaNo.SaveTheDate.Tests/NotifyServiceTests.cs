@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Newtonsoft.Json;
 using StandIn;
@@ -20,11 +21,30 @@ namespace ZenvaNo.SaveTheDate.Tests
 		readonly string _dir = Path.Combine(Path.GetTempPath(), "notify-" + Guid.NewGuid().ToString("N"));
 		readonly Handset _phone;
 		readonly SQLiteDatabase _db;
+		string _screen;
 
 		public NotifyServiceTests()
 		{
 			_phone = Launcher.Start(Path.Combine(_dir, "data"), Path.Combine(_dir, "drive"));
 			_db = new SQLiteDatabase();
+		}
+
+		void Do(string command) => _screen = _phone.Command(command);
+
+		/// <summary>Taps the first element whose line on the screen contains the text.</summary>
+		void Tap(string text) => Do("tap " + Regex.Match(_screen, @"\[(\d+)\][^\n]*" + Regex.Escape(text)).Groups[1].Value);
+
+		/// <summary>Past the disclaimer, its notices and the sign-in (not signing in), to the profile list.</summary>
+		void OpenProfiles()
+		{
+			Do("screen");
+			Tap("button Accept");
+			Do("ok");
+			Do("ok");
+			Do("ok");
+			Do("cancel");
+			Tap("gesture area");
+			Tap("Profile #ProfilesPullDownNav");
 		}
 
 		public void Dispose()
@@ -167,15 +187,17 @@ namespace ZenvaNo.SaveTheDate.Tests
 		}
 
 		[Fact]
-		public void RemovingAProfileRemovesOnlyItsReminders()
+		public void DeletingAProfileRemovesOnlyItsReminders()
 		{
-			var amy = Save("Amy", AgeGroup.Child, Today.AddDays(-100));
+			Save("Amy", AgeGroup.Child, Today.AddDays(-100));
 			Save("Sam", AgeGroup.Child, Today.AddDays(-10));
-			Assert.Contains("Amy's", _phone.Command("alarms"));
-			NotifyService.Remove(amy);
-			var screen = _phone.Command("alarms");
-			Assert.DoesNotContain("Amy's", screen);
-			Assert.Contains("Sam's 6 weeks vaccination", screen);
+			OpenProfiles();
+			Tap("button Edit");
+			// Amy's row comes first.
+			Tap("button Delete");
+			Do("alarms");
+			Assert.DoesNotContain("Amy's", _screen);
+			Assert.Contains("Sam's 6 weeks vaccination", _screen);
 		}
 
 		[Fact]
