@@ -45,7 +45,7 @@ namespace ZenvaNo.SaveTheDate
 
 			if (parameter != null)
 			{
-				await NavigateTo<ScheduleDetailsPageModel>(parameter);
+				Device.BeginInvokeOnMainThread(async () => await NavigateTo<ScheduleDetailsPageModel>(parameter));
 			}
 		}
 

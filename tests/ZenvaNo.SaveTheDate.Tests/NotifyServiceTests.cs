@@ -11,7 +11,6 @@ using Newtonsoft.Json;
 using StandIn;
 using StandIn.Device;
 using Xunit;
-using Settings = ZenvaNo.SaveTheDate.Helpers.Settings;
 
 namespace ZenvaNo.SaveTheDate.Tests
 {
@@ -83,34 +82,25 @@ namespace ZenvaNo.SaveTheDate.Tests
 		/// <summary>The days of reminders still to come; today's is gone after 8am.</summary>
 		static int[] ToCome(params int[] days) => days.Where(d => Today.AddDays(d).AddHours(8) > DateTime.Now).ToArray();
 
-		/// <summary>The checkpoint page as the schedule opens it, with the due date counted from today.</summary>
-		AgeCheckpointPageModel OpenCheckpoint(Profile profile, string checkpoint)
+		/// <summary>On the device: the person's checkpoint page, opened from the profile list and the schedule.</summary>
+		void OpenCheckpoint(string name, string checkpoint)
 		{
-			var stored = _db.GetProfile(profile.Id).Result;
-			var model = new AgeCheckpointPageModel(_db);
-			Phone.Ui.Invoke(() =>
-			{
-				var details = new ScheduleDetailsPageModel(_db);
-				details.Load(profile.Id).Wait();
-				var opened = stored.AgeCheckpoints.First(c => c.Name == checkpoint);
-				opened.DueIn = details.AgeCheckpoints.First(i => i.AgeCheckpoint.Name == checkpoint).AgeCheckpoint.DueIn;
-				model.Load(new AgeCheckpointParams(stored, null, opened), null).Wait();
-			});
-			return model;
+			OpenProfiles();
+			Tap(name + " CHILD");
+			Tap(checkpoint + " DUE");
 		}
 
 		[Fact]
 		public void ChildBornTenDaysAgoGetsRemindersTheCheckpointPageCountsTo()
 		{
-			var sam = Save("Sam", AgeGroup.Child, Today.AddDays(-10));
-			var screen = _phone.Command("alarms");
-			Assert.Contains("[device] alarm 1: " + Today.AddDays(4).ToString("yyyy-MM-dd") + " 08:00 Sam's Birth vaccination", screen);
+			Save("Sam", AgeGroup.Child, Today.AddDays(-10));
+			Do("alarms");
+			Assert.Contains("[device] alarm 1: " + Today.AddDays(4).ToString("yyyy-MM-dd") + " 08:00 Sam's Birth vaccination — Due since ", _screen);
 
 			// 6 weeks is due in 32 days: the page counts 18 days to the reminder two weeks before.
 			Assert.Equal(new[] { 18, 27, 46, 47, 53, 60 }, Days("Sam", "6 weeks"));
-			var page = OpenCheckpoint(sam, "6 weeks");
-			Assert.Equal("Next reminder in", page.ReminderPrefix);
-			Assert.Equal("18 days", page.ReminderText);
+			OpenCheckpoint("Sam", "6 weeks");
+			Assert.Contains("label Next reminder in\nlabel 18 days\n", _screen);
 		}
 
 		[Fact]
@@ -128,11 +118,11 @@ namespace ZenvaNo.SaveTheDate.Tests
 		[Fact]
 		public void MarkingACheckpointCompletedRemovesOnlyItsReminders()
 		{
-			var sam = Save("Sam", AgeGroup.Child, Today.AddDays(-10));
+			Save("Sam", AgeGroup.Child, Today.AddDays(-10));
 			var others = Days("Sam", "4 months");
 			var left = Phone.Alarms.Count - Days("Sam", "6 weeks").Length;
-			var page = OpenCheckpoint(sam, "6 weeks");
-			Phone.Ui.Invoke(() => page.ToggleIsCompleted.Execute(null));
+			OpenCheckpoint("Sam", "6 weeks");
+			Tap("button Vaccination completed");
 			// Ensure runs in the background: all of Sam's reminders go, then the set comes back.
 			for (var i = 0; i < 100 && !(Days("Sam", "6 weeks").Length == 0 && Phone.Alarms.Count == left); i++)
 				Thread.Sleep(50);
@@ -156,16 +146,20 @@ namespace ZenvaNo.SaveTheDate.Tests
 		{
 			Save("Amy", AgeGroup.Child, Today.AddDays(-100));
 			Save("Sam", AgeGroup.Child, Today.AddDays(-10));
-			Settings.DisclaimerAccepted = true;
+			OpenProfiles();
 
-			var screen = _phone.Command("fire 1");
-			Assert.Contains("[device] alarm went off: ", screen);
-			Assert.Contains("[device] notification 1: Amy's ", screen);
-			screen = _phone.Command("open 1");
-			Assert.StartsWith("== ChromePage", screen);
-			Assert.Contains("AMY'S", screen);
-			Assert.DoesNotContain("SAM'S", screen);
-			lock (Phone.Notifications) Assert.Empty(Phone.Notifications);
+			Do("fire 1");
+			Assert.Contains("[device] alarm went off: ", _screen);
+			Assert.Contains("[device] notification 1: Amy's 4 months vaccination", _screen);
+			Do("open 1");
+			Assert.Contains("label AMY'S", _screen);
+			Assert.Contains("row: ", _screen);
+			Assert.DoesNotContain("notification 1:", _screen);
+			// Past the sign-in the new start asks for, the profile stays open.
+			Do("ok");
+			Do("cancel");
+			Assert.Contains("label AMY'S", _screen);
+			Assert.DoesNotContain("-- alert", _screen);
 		}
 
 		[Fact]

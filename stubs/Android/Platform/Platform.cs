@@ -28,7 +28,7 @@ namespace Xamarin.Forms.Platform.Android
 		internal Platform(Application application)
 		{
 			application.NavigationProxy.Inner = this;
-			MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, args) => ShowAlert(args));
+			MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, args) => { if (Shows(page)) ShowAlert(args); });
 		}
 
 		/// <summary>The page on screen: the top modal page, else the root page.</summary>
@@ -92,6 +92,13 @@ namespace Xamarin.Forms.Platform.Android
 			for (var type = elementType; type != null; type = type.BaseType)
 				if (_rendererTypes.TryGetValue(type, out var renderer)) return renderer;
 			return null;
+		}
+
+		/// <summary>True when the page is this activity's page, a modal page or inside one (another activity of the app may show its own).</summary>
+		bool Shows(Page page)
+		{
+			while (page.Parent is Page parent) page = parent;
+			return page == _root || _modals.Contains(page);
 		}
 
 		void ShowAlert(AlertArguments args)
