@@ -45,6 +45,8 @@ namespace ZenvaNo.SaveTheDate
 
 			if (parameter != null)
 			{
+				// Opened once the list is shown: a navigation inside this Load would leave the details
+				// page hidden behind the frame's next container.
 				Device.BeginInvokeOnMainThread(async () => await NavigateTo<ScheduleDetailsPageModel>(parameter));
 			}
 		}

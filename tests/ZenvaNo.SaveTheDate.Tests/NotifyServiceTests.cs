@@ -2,7 +2,6 @@
 // jobs of the reminders on the device (an alarm goes off, its notification is tapped, the app
 // opens on that profile).
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -57,7 +56,7 @@ namespace ZenvaNo.SaveTheDate.Tests
 		Profile Save(string name, AgeGroup group, DateTime born, DateTime? pregnantDue = null, params string[] extraCheckpoints)
 		{
 			var profile = new Profile { Name = name, AgeGroup = group, DateOfBirth = born, IsPregnant = pregnantDue != null, PregnantDueDate = pregnantDue };
-			var checkpoints = (ApplicationBag.GetAgeCheckPoints(group, group == AgeGroup.Adult && profile.IsPregnant) ?? new List<AgeCheckpoint>())
+			var checkpoints = ApplicationBag.GetAgeCheckPoints(group, group == AgeGroup.Adult && profile.IsPregnant)
 				.Concat(ApplicationBag.GetAgeCheckPoints(AgeGroup.Adult, true).Where(c => extraCheckpoints.Contains(c.Name)));
 			profile.AgeCheckpoints.AddRange(checkpoints.Select(c => JsonConvert.DeserializeObject<AgeCheckpoint>(JsonConvert.SerializeObject(c))));
 			_db.Save(profile, false).Wait();
