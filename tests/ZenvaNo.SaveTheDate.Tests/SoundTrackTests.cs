@@ -76,6 +76,7 @@ namespace ZenvaNo.SaveTheDate.Tests
 			Tap("#Play");
 			Assert.Contains("[device] media start brahms_lullaby.mp3", _screen);
 			Assert.Contains("image lullabies_pause_light.png", _screen);
+			Assert.Contains("notification 1: Now playing — brahms lullaby", _screen);
 			Do("wait 1.2");
 			Assert.Contains("label 04:59", _screen);
 			Assert.DoesNotContain("lullabies_clock.png", _screen);
@@ -83,11 +84,13 @@ namespace ZenvaNo.SaveTheDate.Tests
 			Tap("#Play");
 			Assert.Contains("[device] media pause brahms_lullaby.mp3", _screen);
 			Assert.Contains("image lullabies_controls_play.png", _screen);
+			Assert.DoesNotContain("notification 1", _screen);
 			Do("wait 1.2");
 			Assert.Contains("label 04:59", _screen);
 
 			Tap("#Play");
 			Assert.Contains("[device] media start brahms_lullaby.mp3", _screen);
+			Assert.Contains("notification 1: Now playing — brahms lullaby", _screen);
 			Do("wait 1.2");
 			Assert.Contains("label 04:58", _screen);
 		}
@@ -152,6 +155,7 @@ namespace ZenvaNo.SaveTheDate.Tests
 			Assert.Contains("label rain white noise", _screen);
 			Assert.Contains("image lullaby_bg_4.png", _screen);
 			Assert.Contains("[device] media ended fan_white_noise.mp3\n[device] media start rain_white_noise.mp3", _screen);
+			Assert.Contains("notification 1: Now playing — rain white noise", _screen);
 		}
 
 		[Fact]
@@ -173,6 +177,7 @@ namespace ZenvaNo.SaveTheDate.Tests
 			Assert.Contains("[device] media stop brahms_lullaby.mp3", _screen);
 			Assert.Contains("image lullabies_clock.png", _screen);
 			Assert.Contains("image lullabies_controls_play.png", _screen);
+			Assert.DoesNotContain("notification 1", _screen);
 			Do("wait 1.2");
 			Assert.DoesNotContain("label 0", _screen);
 		}
