@@ -53,10 +53,12 @@ namespace ZenvaNo.SaveTheDate.Tests
 
 		void Do(string command) => _screen = _phone.Command(command);
 
+		void Tap(string text) => Do("tap " + Regex.Match(_screen, @"\[(\d+)\][^\n]*" + Regex.Escape(text)).Groups[1].Value);
+
 		/// <summary>Accepts the disclaimer and its first notice; the "What is new" notice is left open.</summary>
 		void Accept()
 		{
-			Do("tap " + Regex.Match(_screen, @"\[(\d+)\] button Accept").Groups[1].Value);
+			Tap("button Accept");
 			Do("ok");
 		}
 
@@ -71,6 +73,17 @@ namespace ZenvaNo.SaveTheDate.Tests
 			Assert.Contains("-- alert: What is new / This app has been updated based on user feedback. You can now", _screen);
 			Assert.Contains("Data from existing profiles has automatically migrated", _screen);
 			Do("ok");
+			// Past the log-in prompt and the sign-in browser, then the profile list.
+			Do("ok");
+			Do("cancel");
+			Tap("gesture area");
+			Tap("Profile #ProfilesPullDownNav");
+			Assert.Contains("Mia CHILD", _screen);
+			Assert.Contains("Tom CHILD", _screen);
+			Tap("Mia CHILD");
+			Assert.Contains("6 weeks 6 weeks HAS BEEN COMPLETED", _screen);
+			Tap("4 months 4 months DUE");
+			Assert.Contains(DateTime.Today.AddDays(30).ToString("MMM dd, yyyy").ToUpper() + " 09:30 AM", _screen);
 
 			var profiles = (await new SQLiteDatabase().GetAll()).ToList();
 			Assert.Equal(new[] { "Mia", "Tom" }, profiles.Select(p => p.Name));
