@@ -76,6 +76,11 @@ namespace ZenvaNo.SaveTheDate.Tests
 			// Past the log-in prompt and the sign-in browser, then the profile list.
 			Do("ok");
 			Do("cancel");
+			// Reminders are set for what is still to do.
+			Do("alarms");
+			Assert.Contains("Mia's 4 months vaccination", _screen);
+			Assert.Contains("Tom's 6 weeks vaccination", _screen);
+			Assert.DoesNotContain("Mia's 6 weeks", _screen);
 			Tap("gesture area");
 			Tap("Profile #ProfilesPullDownNav");
 			Assert.Contains("Mia CHILD", _screen);
