@@ -38,10 +38,6 @@ namespace ZenvaNo.SaveTheDate
 
             _repository = repository;
             Items = new ObservableCollection<VaccinationListModel>();
-            Items.CollectionChanged += (s, e) => {
-                if (EditStateChanged != null)
-                    EditStateChanged(this, EventArgs.Empty);
-            };
 
             MessagingCenter.Subscribe<NewVaccinationPage>(this, Messages.NewVaccDateSet, (_) =>
                 {
@@ -165,7 +161,14 @@ namespace ZenvaNo.SaveTheDate
         public ObservableCollection<VaccinationListModel> Items
         {
             get { return _items; }
-            set { _items = value; }
+            set
+            {
+                _items = value;
+                _items.CollectionChanged += (s, e) => {
+                    if (EditStateChanged != null)
+                        EditStateChanged(this, EventArgs.Empty);
+                };
+            }
         }
 
         public string btnSaveText

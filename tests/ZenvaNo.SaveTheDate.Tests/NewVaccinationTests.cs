@@ -135,9 +135,15 @@ namespace ZenvaNo.SaveTheDate.Tests
 			Assert.Equal(new[] { "Flu" }, Stored().Vaccinations.Select(v => v.VaccinationName));
 			Do("tap " + N("button Done"));
 			Assert.DoesNotContain("schedule_listing_delete_icon", _screen);
+			// With the last one deleted, one added afterwards brings Edit back.
+			Do("tap " + N("button Edit"));
+			Do("tap " + N("tap: schedule_listing_delete_icon.png"));
+			Add("Polio", "2024-06-01");
+			Assert.Contains("button Edit", _screen);
 
 			Open();
 			Assert.DoesNotContain("Travel", _screen);
+			Assert.DoesNotContain("Flu", _screen);
 			Do("tap " + N("button Edit"));
 			Do("tap " + N("tap: schedule_listing_delete_icon.png"));
 			// The last one gone, editing ends: Back returns and the right button is empty.

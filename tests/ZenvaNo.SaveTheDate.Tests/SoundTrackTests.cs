@@ -150,7 +150,10 @@ namespace ZenvaNo.SaveTheDate.Tests
 			Assert.Contains("label brahms lullaby", _screen);
 			Assert.Contains("[device] media start brahms_lullaby.mp3", _screen);
 
+			// Paused, moved on and played afresh: the track's end still moves one song on.
+			Tap("#Play");
 			Tap("#Next");
+			Tap("#Play");
 			Do("end");
 			Assert.Contains("label rain white noise", _screen);
 			Assert.Contains("image lullaby_bg_4.png", _screen);

@@ -55,6 +55,8 @@ namespace ZenvaNo.SaveTheDate.Droid
                     isLullaby = false;
                 }
             }
+            player.Completion -= songFinished;
+            player.Completion -= nextSongEvent;
             // On completion moves to the next song of the same kind, wrapping to the start; it
             // never ends if the playlist has none of that kind.
             songFinished = (s, e) =>
@@ -93,8 +95,6 @@ namespace ZenvaNo.SaveTheDate.Droid
             nextSongEvent = ev;
             player.Reset();
             player.SetDataSource(afd.FileDescriptor, afd.StartOffset, afd.Length);
-            // Handlers are added on each call without removing older ones, so only StopSong
-            // detaches the latest pair.
             player.Completion += songFinished;
             player.Completion += nextSongEvent;
             player.Prepare();
