@@ -73,7 +73,6 @@ namespace StandIn.Device
 						break;
 					case "pick": Answer(arg.Contains(":") ? "time" : "date", arg); break;
 					case "photo": Answer("photo", Path.GetFullPath(line.Trim().Substring(6))); break;
-					case "contact": Answer("contact", arg); break;
 					case "back": OnUi(() => { if (Activities.Top == null) Phone.Event("app is closed"); else Activities.Top.OnBackPressed(); }); break;
 					case "end": OnUi(() => { if (!Android.Media.MediaPlayer.EndPlayingTrack()) Phone.Event("no track playing"); }); break;
 					case "alarms":

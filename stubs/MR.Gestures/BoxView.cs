@@ -50,8 +50,8 @@ namespace MR.Gestures
 			const int steps = 4;
 			RaiseDown();
 			for (var i = 1; i <= steps; i++)
-				Panning?.Invoke(this, new PanEventArgs(new Point(0, dy * i / steps), new Point(0, dy / steps)));
-			Panned?.Invoke(this, new PanEventArgs(new Point(0, dy), new Point(0, 0)));
+				Panning?.Invoke(this, new PanEventArgs(new Point(0, dy * i / steps)));
+			Panned?.Invoke(this, new PanEventArgs(new Point(0, dy)));
 			RaiseUp();
 		}
 	}
@@ -66,17 +66,13 @@ namespace MR.Gestures
 
 	public class PanEventArgs : EventArgs
 	{
-		public PanEventArgs(Point totalDistance, Point deltaDistance)
+		public PanEventArgs(Point totalDistance)
 		{
 			TotalDistance = totalDistance;
-			DeltaDistance = deltaDistance;
 		}
 
 		/// <summary>Distance moved since the drag began.</summary>
 		public Point TotalDistance { get; }
-
-		/// <summary>Distance moved since the last event.</summary>
-		public Point DeltaDistance { get; }
 	}
 }
 

@@ -1,6 +1,6 @@
 // Stand-in: the phone itself (not an outside library). It holds what every stand-in shares: the
 // storage and drive folders, the single UI thread, the device events printed after each command,
-// and the one request (alert, picker, camera, contacts, browser) waiting for the device's answer.
+// and the one request (alert, picker, camera, browser) waiting for the device's answer.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -25,10 +25,7 @@ namespace StandIn
 		public static void Event(string text)
 		{
 			lock (_events) _events.Add(text);
-			EventRaised?.Invoke(text);
 		}
-
-		public static event Action<string> EventRaised;
 
 		/// <summary>Returns the events since the last call and forgets them.</summary>
 		public static List<string> TakeEvents()
@@ -108,10 +105,10 @@ namespace StandIn
 		public Action Act { get; set; }
 	}
 
-	/// <summary>One thing on screen that waits for the user: an alert, a picker, the camera, the contacts, the browser.</summary>
+	/// <summary>One thing on screen that waits for the user: an alert, a picker, the camera, the browser.</summary>
 	public class Request
 	{
-		/// <summary>"alert", "date", "time", "photo", "contact" or "browser".</summary>
+		/// <summary>"alert", "date", "time", "photo" or "browser".</summary>
 		public string Kind { get; set; }
 
 		/// <summary>What the screen shows for it.</summary>

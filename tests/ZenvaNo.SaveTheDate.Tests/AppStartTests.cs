@@ -78,6 +78,9 @@ namespace ZenvaNo.SaveTheDate.Tests
 			Assert.StartsWith("== ChromePage", _screen);
 			Assert.DoesNotContain("-- ", _screen);
 			Assert.Null(App.LoggedUser);
+
+			Start();
+			Assert.Contains("-- alert: Attention / This app needs to make a backup", _screen);
 		}
 
 		[Fact]
@@ -85,11 +88,15 @@ namespace ZenvaNo.SaveTheDate.Tests
 		{
 			Start();
 			AcceptDisclaimer();
+			// With the drive out of reach no backup saves the account: only the sign-in stores it.
+			Directory.Delete(Path.Combine(_dir, "drive"), true);
+			File.WriteAllText(Path.Combine(_dir, "drive"), "");
 			Do("ok");
 			Do("ok");
 			Assert.StartsWith("== ChromePage", _screen);
 			Assert.Equal("user@device.test", App.LoggedUser.Properties["Email"]);
 
+			File.Delete(Path.Combine(_dir, "drive"));
 			Start();
 			Assert.StartsWith("== ChromePage", _screen);
 			Assert.DoesNotContain("-- ", _screen);

@@ -53,7 +53,7 @@ namespace ZenvaNo.SaveTheDate.Tests
 
 		static List<Profile> Profiles() => new SQLiteDatabase().GetAll().Result.ToList();
 
-		static Account Stored() => AccountStore.Create(null).FindAccountsForService(App.appName).Single();
+		static Account Stored() => AccountStore.Create(null, App.appName).FindAccountsForService(App.appName).Single();
 
 		List<JObject> DriveFiles() => Directory.GetFiles(Drive, "*.json").Select(p => JObject.Parse(File.ReadAllText(p))).ToList();
 
@@ -137,7 +137,7 @@ namespace ZenvaNo.SaveTheDate.Tests
 			Save(amy);
 			var account = Stored();
 			account.Properties["expiration_date"] = DateTime.Now.AddMinutes(-1).ToString();
-			AccountStore.Create(null).Save(account, App.appName);
+			AccountStore.Create(null, App.appName).Save(account, App.appName);
 			amy.Name = "Amelia";
 			await new SQLiteDatabase().Save(amy, false);
 

@@ -34,7 +34,7 @@ namespace ZenvaNo.SaveTheDate.Droid
 
         public void CreateTestNotification(string msg)
         {
-            NotificationReceiver.Post(Android.App.Application.Context, 0, "Save The Date To Vaccinate", msg, 0);
+            NotificationReceiver.Post(Android.App.Application.Context, 0, App.appName, msg, 0);
         }
 
         /// <summary>

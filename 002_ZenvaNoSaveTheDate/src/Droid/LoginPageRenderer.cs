@@ -28,7 +28,7 @@ namespace ZenvaNo.SaveTheDate.Droid
         public LoginPageRenderer()
         {
             var isLogin = false;
-            var userdata = AccountStore.Create(Context).FindAccountsForService(App.appName).FirstOrDefault();
+            var userdata = AccountStore.Create(Context, App.appName).FindAccountsForService(App.appName).FirstOrDefault();
             if(userdata != null)
             {
                 // A stored account is reused only while its saved expiration is still in the
@@ -42,7 +42,7 @@ namespace ZenvaNo.SaveTheDate.Droid
                 {
                     // An expired account is removed here rather than refreshed, so the user signs
                     // in again from scratch.
-                    AccountStore.Create(Forms.Context).Delete(userdata, App.appName);
+                    AccountStore.Create(Forms.Context, App.appName).Delete(userdata, App.appName);
                 }                
             }
             
@@ -139,7 +139,7 @@ namespace ZenvaNo.SaveTheDate.Droid
             {
                 // The save runs on the UI thread, so it may complete after the message below has
                 // been sent.
-                AccountStore.Create(Forms.Context).Save(accountdata, App.appName);                
+                AccountStore.Create(Forms.Context, App.appName).Save(accountdata, App.appName);                
             });
             MessagingCenter.Send("Authentication Successful", "Authenticated");
         }

@@ -27,7 +27,6 @@ namespace Android.Content
 
 		public Intent SetData(Android.Net.Uri data) { Data = data; return this; }
 		public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
-		public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
 		public Intent PutExtra(string name, string value) { Extras.Put(name, value); return this; }
 		public Intent PutExtra(string name, int value) { Extras.Put(name, value); return this; }
 		public Intent PutExtra(string name, long value) { Extras.Put(name, value); return this; }

@@ -11,7 +11,6 @@ namespace Android.OS
 		internal void PutAll(Bundle other) { foreach (var pair in other._values) _values[pair.Key] = pair.Value; }
 
 		public void PutInt(string key, int value) => Put(key, value);
-		public void PutString(string key, string value) => Put(key, value);
 		public int GetInt(string key) => GetInt(key, 0);
 		public int GetInt(string key, int defaultValue) => _values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
 		public string GetString(string key) => _values.TryGetValue(key, out var v) ? v as string : null;

@@ -1,6 +1,6 @@
 // Stand-in for Xamarin.Auth's AccountStore (Android): the accounts saved for each service, kept in
-// accounts.json in the phone's storage (StandIn.Phone.DataDir). Stores opened with or without a
-// password see the same accounts.
+// accounts.json in the phone's storage (StandIn.Phone.DataDir). Each password's accounts are kept
+// apart, as in a password-protected store: what is saved under one is not found under another.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -14,16 +14,20 @@ namespace Xamarin.Auth
 	{
 		static readonly object _file = new object();
 
-		AccountStore() { }
+		readonly string _password;
 
-		public static AccountStore Create(Context context) => new AccountStore();
+		AccountStore(string password) { _password = password; }
 
-		public static AccountStore Create(Context context, string password) => new AccountStore();
+		/// <summary>The store under the library's own default password.</summary>
+		public static AccountStore Create(Context context) => new AccountStore("default password");
+
+		public static AccountStore Create(Context context, string password) => new AccountStore(password);
 
 		static string Path => System.IO.Path.Combine(Phone.DataDir, "accounts.json");
 
 		class Saved
 		{
+			public string Password { get; set; }
 			public string Service { get; set; }
 			public string Username { get; set; }
 			public Dictionary<string, string> Properties { get; set; }
@@ -36,7 +40,7 @@ namespace Xamarin.Auth
 		public IEnumerable<Account> FindAccountsForService(string serviceId)
 		{
 			lock (_file)
-				return Load().Where(s => s.Service == serviceId).Select(s => new Account(s.Username, s.Properties)).ToList();
+				return Load().Where(s => s.Password == _password && s.Service == serviceId).Select(s => new Account(s.Username, s.Properties)).ToList();
 		}
 
 		/// <summary>Replaces the service's account of the same user name.</summary>
@@ -45,8 +49,8 @@ namespace Xamarin.Auth
 			lock (_file)
 			{
 				var saved = Load();
-				saved.RemoveAll(s => s.Service == serviceId && s.Username == account.Username);
-				saved.Add(new Saved { Service = serviceId, Username = account.Username, Properties = new Dictionary<string, string>(account.Properties) });
+				saved.RemoveAll(s => s.Password == _password && s.Service == serviceId && s.Username == account.Username);
+				saved.Add(new Saved { Password = _password, Service = serviceId, Username = account.Username, Properties = new Dictionary<string, string>(account.Properties) });
 				Store(saved);
 			}
 		}
@@ -56,7 +60,7 @@ namespace Xamarin.Auth
 			lock (_file)
 			{
 				var saved = Load();
-				saved.RemoveAll(s => s.Service == serviceId && s.Username == account.Username);
+				saved.RemoveAll(s => s.Password == _password && s.Service == serviceId && s.Username == account.Username);
 				Store(saved);
 			}
 		}
