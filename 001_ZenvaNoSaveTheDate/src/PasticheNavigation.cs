@@ -70,11 +70,11 @@ namespace ZenvaNo.SaveTheDate
 					_stacks[newStackIndex].Push(_viewFactory.CreateBoundPage<TPageModel>());
 					newPageCreated = true;
 				}
-				// remove any views down to the root level
+				// remove any views down to the root level; a popped view changes the stack shown too
+				stackChanged = CurrentStackIndex != newStackIndex || _stacks[newStackIndex].Count > 1;
 				while (_stacks[newStackIndex].Count > 1)
 					_stacks[newStackIndex].Pop();
 
-				stackChanged = CurrentStackIndex != newStackIndex;
 				CurrentStackIndex = newStackIndex;
 				return new NavigateResult(newPageCreated, stackChanged);
 			}

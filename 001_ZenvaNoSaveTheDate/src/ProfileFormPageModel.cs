@@ -193,6 +193,9 @@ namespace ZenvaNo.SaveTheDate
 		/// </summary>
 		void SetPhoto(MediaFile file)
 		{
+			// No photo when the user backs out of the camera or the gallery: the one there stays.
+			if (file == null)
+				return;
 			var orientation = DependencyService.Get<IExif>().GetOrientation(file.Path);
 			using (var stream = file.GetStream())
 			using (var memory = new MemoryStream())

@@ -57,6 +57,9 @@ namespace ZenvaNo.SaveTheDate
 			Items.Clear();
 			foreach (var profile in profiles)
 				Items.Add(new ProfileListItemModel(profile));
+			// Rows shown while editing get their Delete too.
+			if (_isEditing)
+				await StartEditing();
 		}
 
 		public ICommand AddProfileCommand

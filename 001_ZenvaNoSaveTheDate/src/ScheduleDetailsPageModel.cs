@@ -175,6 +175,10 @@ namespace ZenvaNo.SaveTheDate
 			if (_schedule == null || _schedule.Id != (int)parameter)
 			{
 				_schedule = await _repository.GetProfile((int)parameter);
+				// A page left without its Back still hears of updates; a profile deleted since is not
+				// shown again.
+				if (_schedule == null)
+					return;
 
 				var birthday = _schedule.DateOfBirth;
 

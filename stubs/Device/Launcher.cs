@@ -68,7 +68,7 @@ namespace StandIn.Device
 					case "ok":
 					case "cancel":
 						var kind = Phone.Pending?.Kind;
-						if (kind != "alert" && kind != "browser") Phone.Event("nothing to answer");
+						if (kind != "alert" && kind != "browser" && !(kind == "photo" && parts[0] == "cancel")) Phone.Event("nothing to answer");
 						else Phone.Answer(kind, parts[0]);
 						break;
 					case "pick": Answer(arg.Contains(":") ? "time" : "date", arg); break;

@@ -114,7 +114,7 @@ namespace StandIn
 		/// <summary>What the screen shows for it.</summary>
 		public string Text { get; set; }
 
-		/// <summary>Runs on the UI thread with the device's answer: "ok", "cancel", a date, a time, a file, a number.</summary>
+		/// <summary>Runs on the UI thread with the device's answer: "ok", "cancel", a date, a time, a file.</summary>
 		public Action<string> OnAnswer { get; set; }
 	}
 

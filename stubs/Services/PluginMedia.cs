@@ -1,5 +1,5 @@
 // Stand-in for Plugin.Media (the phone's camera and gallery): the request waits for the device's
-// answer `photo FILE`, the image the camera took or the gallery gave.
+// answer `photo FILE`, the image the camera took or the gallery gave, or `cancel`, no photo.
 using System.IO;
 using System.Threading.Tasks;
 using Plugin.Media.Abstractions;
@@ -21,7 +21,7 @@ namespace Plugin.Media
 		static Task<MediaFile> Ask(string text)
 		{
 			var result = new TaskCompletionSource<MediaFile>();
-			Phone.Ask(new Request { Kind = "photo", Text = text, OnAnswer = file => result.SetResult(new MediaFile(System.IO.Path.GetFullPath(file))) });
+			Phone.Ask(new Request { Kind = "photo", Text = text, OnAnswer = file => result.SetResult(file == "cancel" ? null : new MediaFile(System.IO.Path.GetFullPath(file))) });
 			return result.Task;
 		}
 	}

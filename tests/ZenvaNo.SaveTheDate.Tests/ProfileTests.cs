@@ -170,6 +170,11 @@ namespace ZenvaNo.SaveTheDate.Tests
 			Assert.Contains("-- photo: gallery: pick a photo", _screen);
 			Do("photo " + photo);
 			Assert.Contains("image StreamImageSource", _screen);
+			// Backing out of the camera keeps the photo.
+			Tap("button Take photo");
+			Do("cancel");
+			Assert.DoesNotContain("app error", _screen);
+			Assert.Contains("image StreamImageSource", _screen);
 			Tap("button Save");
 
 			var samuel = await Stored("Samuel");
@@ -210,6 +215,24 @@ namespace ZenvaNo.SaveTheDate.Tests
 			Tap("button Save");
 			Tap("button Back");
 			Assert.DoesNotContain("button Delete", _screen);
+			Tap("button Edit");
+			NewProfile("(child_profile.png)", "Bob", "2024-03-01");
+			Tap("button Save");
+			// Bob's details left by their tab, not by Back: the list shows, still editing, each row with its Delete.
+			Tap("Profile #ScheduleButton");
+			Assert.Contains("button Create a profile", _screen);
+			Assert.Equal(2, Regex.Matches(_screen, "button Delete").Count);
+			Tap("button Delete");
+			Assert.DoesNotContain("Bob", _screen);
+			Tap("button Done");
+			// The kept details page of deleted Bob hears of Sam's save and does not fail on it.
+			Tap("Sam CHILD");
+			Tap("button Edit");
+			Tap("button Save");
+			Assert.DoesNotContain("app error", _screen);
+			Assert.Contains("label SAM'S", _screen);
+
+			Tap("button Back");
 			Tap("button Edit");
 			Tap("button Delete");
 			Assert.DoesNotContain("Sam", _screen);
