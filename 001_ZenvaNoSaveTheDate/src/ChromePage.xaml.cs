@@ -107,9 +107,8 @@ namespace ZenvaNo.SaveTheDate {
                     // it.
                     Container.LowerChild(_incomingPageContainer);
 
-                    // The outgoing page only fades to half opacity; it ends up hidden because it
-                    // is lowered beneath the incoming container afterwards.
-                    await _outgoingPageContainer.FadeTo(0.5, 200
+                    // The outgoing page fades out, then is lowered beneath the incoming container.
+                    await _outgoingPageContainer.FadeTo(0, 200
                     );
 
                     Container.LowerChild(_outgoingPageContainer);

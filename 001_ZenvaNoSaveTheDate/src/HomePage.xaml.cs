@@ -109,9 +109,8 @@ namespace ZenvaNo.SaveTheDate
             }
             else
             {
-                // Panning never puts the bar above its closed position, so this always holds and a
-                // released closed bar opens.
-                isAboutToClose = (PullDownBar.Bounds.Bottom + 30) > _closedPullDownBounds.Bottom;
+                // A closed bar opens only when dragged down more than 30 units.
+                isAboutToClose = PullDownBar.Bounds.Bottom > _closedPullDownBounds.Bottom + 30;
             }
 
             if (isAboutToClose)

@@ -191,6 +191,8 @@ namespace ZenvaNo.SaveTheDate
                             // sees the new order after the "Items" notification raised below.
                             Items = new ObservableCollection<VaccinationListModel>(Items.OrderBy(v => v.VaccinationDate));
 
+                            if (_schedule.Vaccinations == null)
+                                _schedule.Vaccinations = new List<Vaccination>();
                             _schedule.Vaccinations.Add(new Vaccination { VaccinationName = Name, VaccinationDate = Date });
                             // Both lists are kept sorted by date the same way so that a position
                             // in Items matches the same position in _schedule.Vaccinations, which

@@ -25,8 +25,10 @@ namespace ZenvaNo.SaveTheDate
             var matrix = new Matrix();
             matrix.PostRotate(angle);
             // A 90-degree turn swaps width and height; filtering smooths the rotated pixels.
-            return Bitmap.CreateBitmap(bitmapSrc, 0, 0,
+            var rotated = Bitmap.CreateBitmap(bitmapSrc, 0, 0,
                 bitmapSrc.Width, bitmapSrc.Height, matrix, true);
+            bitmapSrc.Dispose();
+            return rotated;
         }
 
         public byte[] ResizeImageAndroid(byte[] imageData, float width, float height, int orientation)
@@ -75,8 +77,9 @@ namespace ZenvaNo.SaveTheDate
             // fractions are truncated.
             Bitmap resizedImage = Bitmap.CreateScaledBitmap(croppingImage, (int)width, (int)height, false);
             
-            originalImage.Dispose();
-            croppingImage.Dispose();
+            // Cropping or scaling that changes nothing gives back the same bitmap, which is kept for Compress.
+            if (originalImage != resizedImage) originalImage.Dispose();
+            if (croppingImage != resizedImage) croppingImage.Dispose();
 
             using (MemoryStream ms = new MemoryStream())
             {

@@ -107,6 +107,15 @@ namespace ZenvaNo.SaveTheDate.Tests
 			Assert.Equal(amy.AgeCheckpoints.Select(c => c.Name), restored.AgeCheckpoints.Select(c => c.Name));
 			Assert.Equal(new DateTime(2024, 1, 2), restored.AgeCheckpoints[0].CompletedDate);
 			Assert.Equal("Travel", restored.Vaccinations.Single().VaccinationName);
+
+			// A backup that can't be read leaves the next new phone empty, with the app going.
+			File.WriteAllText(Path.Combine(Drive, Stored().Properties["file_id"]), "not a backup");
+			SignedInPhone("c");
+			Tap("gesture area");
+			Tap("Profile #ProfilesPullDownNav");
+			Assert.DoesNotContain("app error", _screen);
+			Assert.Contains("button Create a profile", _screen);
+			Assert.Empty(Profiles());
 		}
 
 		/// <summary>A phone with no profiles uploads nothing; one with profiles replaces the drive's backup with its own.</summary>
@@ -147,6 +156,17 @@ namespace ZenvaNo.SaveTheDate.Tests
 			Assert.True(Convert.ToDateTime(Stored().Properties["expiration_date"]) > DateTime.Now);
 			var backup = File.ReadAllText(Path.Combine(Drive, Stored().Properties["file_id"]));
 			Assert.Contains("\"Name\":\"Amelia\"", await new FileService().Decrypt(backup));
+
+			// A revoked refresh token leaves the user signed out, asked to sign in again.
+			account = Stored();
+			account.Properties["expiration_date"] = DateTime.Now.AddMinutes(-1).ToString();
+			account.Properties["refresh_token"] = "revoked";
+			AccountStore.Create(null, App.appName).Save(account, App.appName);
+			_phone = Launcher.Start(Path.Combine(_dir, "a"), Drive);
+			_screen = _phone.Screen();
+			Assert.Contains("[device] sign-in: refresh refused", _screen);
+			Assert.DoesNotContain("app error", _screen);
+			Assert.Contains("please log in", _screen);
 		}
 
 		[Fact]

@@ -147,13 +147,17 @@ namespace ZenvaNo.SaveTheDate.Tests
 		[Fact]
 		public async Task EditNameAndPhoto()
 		{
-			var photo = Path.Combine(_dir, "photo.png");
 			Directory.CreateDirectory(_dir);
-			using (var bitmap = new SKBitmap(40, 20))
+			string Photo(string name, int width, int height)
 			{
-				bitmap.Erase(SKColors.Red);
-				File.WriteAllBytes(photo, SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Png, 100).ToArray());
+				using (var bitmap = new SKBitmap(width, height))
+				{
+					bitmap.Erase(SKColors.Red);
+					File.WriteAllBytes(Path.Combine(_dir, name), SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Png, 100).ToArray());
+				}
+				return Path.Combine(_dir, name);
 			}
+			var photo = Photo("photo.png", 40, 20);
 			Start();
 			OpenProfiles();
 			NewProfile("(child_profile.png)", "Sam", "2025-03-01");
@@ -166,6 +170,10 @@ namespace ZenvaNo.SaveTheDate.Tests
 			Tap("button Edit");
 			Assert.Contains("entry \"Sam\"", _screen);
 			Do("type " + Number("(Name (required))") + " Samuel");
+			// A photo already square and of the stored size is kept as it is.
+			Tap("button Choose photo");
+			Do("photo " + Photo("square.png", 300, 300));
+			Assert.DoesNotContain("app error", _screen);
 			Tap("button Choose photo");
 			Assert.Contains("-- photo: gallery: pick a photo", _screen);
 			Do("photo " + photo);

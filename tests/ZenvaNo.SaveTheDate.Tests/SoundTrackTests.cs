@@ -46,14 +46,9 @@ namespace ZenvaNo.SaveTheDate.Tests
 			Do("ok");
 			Do("ok");
 			Do("cancel");
-			// The player is one for the app's run and adds the assets' songs to its list each time it
-			// is asked; an app run starts with none.
-			Phone(() => DependencyService.Get<ISoundTrackPlayer>(DependencyFetchTarget.GlobalInstance).GetSongList().Clear());
 			Tap("gesture area #ControlOverlay");
 			Tap("Sound Tracks #SoundTracksPullDownNav");
 		}
-
-		static void Phone(Action action) => StandIn.Phone.Ui.Invoke(action);
 
 		[Fact]
 		public void OpeningWarnsOfTheRingToneAndShowsTheFirstSong()

@@ -98,6 +98,9 @@ namespace ZenvaNo.SaveTheDate.Droid
                 if (!string.IsNullOrEmpty(tokenData))
                 {
                     JObject tokenResponse = JObject.Parse(tokenData);
+                    // An error body (e.g. a revoked refresh token) has no new token: the user stays signed out.
+                    if (tokenResponse["access_token"] == null)
+                        return;
                     // The new expiration is again computed from the local clock plus expires_in
                     // seconds.
                     var expiresin = tokenResponse["expires_in"].Value<double>();

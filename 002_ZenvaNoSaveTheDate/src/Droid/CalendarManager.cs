@@ -197,9 +197,11 @@ namespace ZenvaNo.SaveTheDate.Droid
                     // current event.
                     Helpers.Settings.AddEventId(title, eventID);
 
+                    eventCursor.Close();
                     return true;
                 }
 
+                eventCursor.Close();
                 return false;
             }
             catch (Exception ex)

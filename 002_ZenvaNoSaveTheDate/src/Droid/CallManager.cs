@@ -12,8 +12,8 @@ namespace ZenvaNo.SaveTheDate.Droid
         {
             try
             {
-                // The number is inserted unescaped into a tel: URI.
-                var uri = Android.Net.Uri.Parse(String.Format("tel:{0}", number));
+                // The number is escaped, so a # or other reserved character stays part of it.
+                var uri = Android.Net.Uri.Parse(String.Format("tel:{0}", Android.Net.Uri.Encode(number)));
                 Console.WriteLine("Request: " + number + ". Calling: " + uri.ToString());
                 // ActionCall dials at once and needs the CALL_PHONE permission; failures are only
                 // logged.

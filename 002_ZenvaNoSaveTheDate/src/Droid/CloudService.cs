@@ -120,7 +120,7 @@ namespace ZenvaNo.SaveTheDate.Droid
             {
                 App.IsSyncing = false;
                 MessagingCenter.Send("CloudService", "Home_ShowLoading", false);
-                System.Console.WriteLine("Error throwed.");
+                System.Console.WriteLine("Error throwed: " + ex);
             }
         }
       
@@ -128,7 +128,7 @@ namespace ZenvaNo.SaveTheDate.Droid
         /// <summary>
         /// Returns the backup file, trying the cached "file_id" first and otherwise searching the
         /// folder. A cached id whose file is gone or trashed is cleared and null is returned
-        /// without searching, so that call yields no file.
+        /// without searching, so that call yields no file; any other error is thrown.
         /// </summary>
         public async Task<File> GetBackupFile()
         {
@@ -138,11 +138,10 @@ namespace ZenvaNo.SaveTheDate.Droid
                 File file = null;
                 try
                 {
-                    // Any error while fetching the cached id is treated the same as a missing
-                    // file.
+                    // Only a file the drive no longer has counts as missing.
                     file = await service.Files.Get(fileId).ExecuteAsync().ConfigureAwait(false);
                 }
-                catch(Exception ex)
+                catch (Google.GoogleApiException ex) when (ex.HttpStatusCode == System.Net.HttpStatusCode.NotFound)
                 {
 
                 }
@@ -182,14 +181,15 @@ namespace ZenvaNo.SaveTheDate.Droid
 
         /// <summary>
         /// Downloads the backup into memory; the import starts from the progress callback when the
-        /// status reaches Completed.
+        /// status reaches Completed and is awaited here, so its errors reach the caller.
         /// </summary>
         public async Task DownloadFile(File file)
         {
             FilesResource.GetRequest downloadRequest = service.Files.Get(file.Id);
             MemoryStream stream = new MemoryStream();            
+            Task import = Task.CompletedTask;
             downloadRequest.MediaDownloader.ProgressChanged +=
-            async (Google.Apis.Download.IDownloadProgress progress) =>
+            (Google.Apis.Download.IDownloadProgress progress) =>
             {
                 switch (progress.Status)
                 {
@@ -201,9 +201,7 @@ namespace ZenvaNo.SaveTheDate.Droid
                     case Google.Apis.Download.DownloadStatus.Completed:
                         {
                             Console.WriteLine("Download complete.");
-                            // The handler is async void, so DownloadAsync can return before the
-                            // import has finished.
-                            await ImportData(stream);
+                            import = ImportData(stream);
                             break;
                         }
                     case Google.Apis.Download.DownloadStatus.Failed:
@@ -215,6 +213,7 @@ namespace ZenvaNo.SaveTheDate.Droid
             };
             
             await downloadRequest.DownloadAsync(stream);
+            await import;
         }
 
         public async Task ImportData(MemoryStream stream)
@@ -361,7 +360,7 @@ namespace ZenvaNo.SaveTheDate.Droid
         {
             FilesResource.ListRequest request = service.Files.List();
             request.Q = "'appDataFolder' in parents " +
-                            " and name = '" + App.backupFileName + "' " +
+                            " and title = '" + App.backupFileName + "' " +
                             " and trashed=false " +
                             " and mimeType = 'application/json'";
             var fileResponse = await request.ExecuteAsync().ConfigureAwait(false);
@@ -370,7 +369,7 @@ namespace ZenvaNo.SaveTheDate.Droid
             {
                 foreach(var file in fileResponse.Items)
                 {
-                    service.Files.Delete(file.Id);
+                    await service.Files.Delete(file.Id).ExecuteAsync();
                 }
             }
         }

@@ -47,7 +47,7 @@ namespace ZenvaNo.SaveTheDate.Droid
             }
             catch (Exception ex)
             {
-                throw new Exception("File reading error ocurred.", ex.InnerException);
+                throw new Exception("File reading error ocurred.", ex);
             }
             finally
             {
@@ -73,7 +73,7 @@ namespace ZenvaNo.SaveTheDate.Droid
             }
             catch (Exception ex)
             {
-                throw new Exception("File reading error ocurred.", ex.InnerException);
+                throw new Exception("File reading error ocurred.", ex);
             }
             finally
             {
@@ -109,7 +109,7 @@ namespace ZenvaNo.SaveTheDate.Droid
             }
             catch (Exception ex)
             {
-                throw new Exception("File zipping error ocurred.", ex.InnerException);
+                throw new Exception("File zipping error ocurred.", ex);
             }
         }
 
@@ -131,8 +131,7 @@ namespace ZenvaNo.SaveTheDate.Droid
                     ZipEntry ze = zf[0];
 
                     byte[] buffer = new byte[4096];
-                    Stream zipStream = zf.GetInputStream(ze);
-
+                    using (Stream zipStream = zf.GetInputStream(ze))
                     using (FileStream streamWriter = File.Create(file)) {
                         StreamUtils.Copy(zipStream, streamWriter, buffer);
                     }
@@ -140,7 +139,7 @@ namespace ZenvaNo.SaveTheDate.Droid
             }
             catch (Exception ex)
             {
-                throw new Exception("File zipping error ocurred.", ex.InnerException);
+                throw new Exception("File zipping error ocurred.", ex);
             }
             finally
             {
@@ -181,7 +180,7 @@ namespace ZenvaNo.SaveTheDate.Droid
             }
             catch (Exception ex)
             {
-                throw new Exception("File encryption error ocurred.", ex.InnerException);
+                throw new Exception("File encryption error ocurred.", ex);
             }
 
             return hash;
@@ -218,7 +217,7 @@ namespace ZenvaNo.SaveTheDate.Droid
             }
             catch (Exception ex)
             {
-                throw new Exception("File encryption error ocurred.", ex.InnerException);
+                throw new Exception("File encryption error ocurred.", ex);
             }
 
             return text;

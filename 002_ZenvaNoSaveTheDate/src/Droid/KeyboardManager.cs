@@ -20,12 +20,11 @@ namespace ZenvaNo.SaveTheDate.Droid
             if (inputMethodManager == null)
                 return;
 
-            // CurrentFocus is null when nothing has focus, which makes the token lookup throw.
             var activity = context as Activity;
             if (activity != null)
             {
-                // Close any keyboard on screen
-                var token = activity.CurrentFocus.WindowToken;
+                // Close any keyboard on screen; with nothing focused, through the window's own token
+                var token = (activity.CurrentFocus ?? activity.Window.DecorView).WindowToken;
                 inputMethodManager.HideSoftInputFromWindow(token, HideSoftInputFlags.None);
                 // Drop focus from any active entries
                 activity.Window.DecorView.ClearFocus();
@@ -41,12 +40,12 @@ namespace ZenvaNo.SaveTheDate.Droid
                 return;
 
             var activity = context as Activity;
-            if (activity != null)
+            // The keyboard is shown for the focused view; with none focused there is nothing to type in.
+            if (activity?.CurrentFocus != null)
             {
                 // Show keyboard on screen
-                var token = activity.CurrentFocus.WindowToken;
                 // Forced keeps the keyboard up until it is hidden explicitly.
-                inputMethodManager.ShowSoftInputFromInputMethod(token, ShowFlags.Forced);
+                inputMethodManager.ShowSoftInput(activity.CurrentFocus, ShowFlags.Forced);
             }
         }
     }

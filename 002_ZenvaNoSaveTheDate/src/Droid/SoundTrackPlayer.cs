@@ -87,6 +87,7 @@ namespace ZenvaNo.SaveTheDate.Droid
                     // Reset is required before a new SetDataSource on a used player.
                     player.Reset();
                     player.SetDataSource(newSong.FileDescriptor, newSong.StartOffset, newSong.Length);
+                    newSong.Close();
                     player.Prepare();
                     player.Start();
             };
@@ -95,6 +96,7 @@ namespace ZenvaNo.SaveTheDate.Droid
             nextSongEvent = ev;
             player.Reset();
             player.SetDataSource(afd.FileDescriptor, afd.StartOffset, afd.Length);
+            afd.Close();
             player.Completion += songFinished;
             player.Completion += nextSongEvent;
             player.Prepare();
@@ -131,8 +133,9 @@ namespace ZenvaNo.SaveTheDate.Droid
         {
             if (player != null)
             {
-                // The static field still holds the released player, so later calls on it throw.
+                // A released player can't be used again; the next song makes a new one.
                 player.Release();
+                player = null;
             }
         }
 
@@ -160,8 +163,9 @@ namespace ZenvaNo.SaveTheDate.Droid
 
         public List<string> GetSongList()
         {
-            // Appends on every call, so repeated calls return duplicate names.
-            LoadSongAssets();
+            // The assets are listed once; later calls return the same list.
+            if (SongList.Count == 0)
+                LoadSongAssets();
             return SongList;
         }
 

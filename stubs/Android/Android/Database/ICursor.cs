@@ -12,6 +12,7 @@ namespace Android.Database
 		int GetColumnIndex(string columnName);
 		int GetInt(int columnIndex);
 		long GetLong(int columnIndex);
+		void Close();
 	}
 
 	/// <summary>A cursor over rows held in memory (the columns of the projection).</summary>
@@ -28,6 +29,9 @@ namespace Android.Database
 		}
 
 		public int Count => _rows.Count;
+
+		/// <summary>The rows are in memory; nothing to release.</summary>
+		public void Close() { }
 
 		public bool MoveToNext() => MoveToPosition(_position + 1);
 

@@ -20,11 +20,14 @@ namespace Android.Graphics
 		public static Bitmap CreateBitmap(Bitmap source, int x, int y, int width, int height)
 			=> CreateBitmap(source, x, y, width, height, null, false);
 
-		/// <summary>Takes the given part of source; a matrix (turn, scale) is applied to it.</summary>
+		/// <summary>Takes the given part of source; a matrix (turn, scale) is applied to it. As on a phone,
+		/// the whole of source with no turn is source itself (these bitmaps are all immutable).</summary>
 		public static Bitmap CreateBitmap(Bitmap source, int x, int y, int width, int height, Matrix m, bool filter)
 		{
 			if (x < 0 || y < 0 || width <= 0 || height <= 0 || x + width > source.Width || y + height > source.Height)
 				throw new ArgumentException("The part lies outside the bitmap");
+			if (x == 0 && y == 0 && width == source.Width && height == source.Height && (m == null || m.Value.IsIdentity))
+				return source;
 			var transform = m?.Value ?? SKMatrix.Identity;
 			var bounds = transform.MapRect(new SKRect(0, 0, width, height));
 			var result = new SKBitmap((int)Math.Round(bounds.Width), (int)Math.Round(bounds.Height));
@@ -39,16 +42,21 @@ namespace Android.Graphics
 			return new Bitmap(result);
 		}
 
+		/// <summary>Source itself when it already has that size, as on a phone.</summary>
 		public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter)
 		{
 			if (dstWidth <= 0 || dstHeight <= 0)
 				throw new ArgumentException("width and height must be > 0");
+			if (dstWidth == src.Width && dstHeight == src.Height)
+				return src;
 			var result = src.Pixels.Resize(new SKImageInfo(dstWidth, dstHeight), filter ? SKFilterQuality.Medium : SKFilterQuality.None);
 			return new Bitmap(result);
 		}
 
 		public bool Compress(CompressFormat format, int quality, Stream stream)
 		{
+			if (Pixels == null)
+				throw new ObjectDisposedException(nameof(Bitmap));
 			using (var image = SKImage.FromBitmap(Pixels))
 			using (var data = image.Encode(SKEncodedImageFormat.Jpeg, quality))
 			{

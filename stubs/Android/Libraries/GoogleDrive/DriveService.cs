@@ -48,7 +48,7 @@ namespace Google.Apis.Drive.v2
 		public InsertMediaUpload Insert(File body, Stream stream, string contentType) => new InsertMediaUpload(body, stream, contentType);
 		public UpdateMediaUpload Update(File body, string fileId, Stream stream, string contentType) => new UpdateMediaUpload(body, fileId, stream, contentType);
 		/// <summary>Nothing is deleted until the request is executed.</summary>
-		public DeleteRequest Delete(string fileId) => new DeleteRequest();
+		public DeleteRequest Delete(string fileId) => new DeleteRequest(fileId);
 
 		public class ListRequest
 		{
@@ -179,7 +179,17 @@ namespace Google.Apis.Drive.v2
 
 		public class DeleteRequest
 		{
-			internal DeleteRequest() { }
+			readonly string _id;
+			internal DeleteRequest(string id) { _id = id; }
+
+			/// <summary>Removes the file's metadata and content; an unknown id fails as not found.</summary>
+			public Task<string> ExecuteAsync() => Drive.Run(() =>
+			{
+				Drive.Read(_id);
+				System.IO.File.Delete(Drive.PathOf(_id));
+				System.IO.File.Delete(Drive.PathOf(_id) + ".json");
+				return string.Empty;
+			});
 		}
 	}
 

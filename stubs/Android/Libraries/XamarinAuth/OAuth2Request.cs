@@ -1,6 +1,6 @@
 // Stand-in for Xamarin.Auth's OAuth2Request and Response: requests to the sign-in service made
 // with an account's token, answered by the stand-in service (no network): GET is the user info,
-// POST with grant_type=refresh_token renews the access token.
+// POST with grant_type=refresh_token renews the access token, or refuses a revoked refresh token.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -25,8 +25,10 @@ namespace Xamarin.Auth
 				return new Response(SignInService.UserInfo());
 			if (_method == "POST" && _parameters.TryGetValue("grant_type", out var grant) && grant == "refresh_token")
 			{
-				Phone.Event("sign-in: token refreshed");
-				return new Response(SignInService.Refresh());
+				_parameters.TryGetValue("refresh_token", out var token);
+				var answer = SignInService.Refresh(token);
+				Phone.Event(answer.Contains("access_token") ? "sign-in: token refreshed" : "sign-in: refresh refused");
+				return new Response(answer);
 			}
 			return new Response("{\"error\":\"unsupported_grant_type\"}");
 		});

@@ -46,12 +46,19 @@ namespace Xamarin.Auth
 			};
 		}
 
-		public static string Refresh() => JsonConvert.SerializeObject(new Dictionary<string, object>
+		/// <summary>A new access token; a refresh token not of the service's own form counts as revoked
+		/// (the service keeps no tokens) and gets the error body.</summary>
+		public static string Refresh(string refreshToken)
 		{
-			["access_token"] = NewToken("access"),
-			["expires_in"] = ExpiresIn,
-			["token_type"] = "Bearer",
-		});
+			if (refreshToken == null || !refreshToken.StartsWith("refresh-"))
+				return "{\"error\":\"invalid_grant\"}";
+			return JsonConvert.SerializeObject(new Dictionary<string, object>
+			{
+				["access_token"] = NewToken("access"),
+				["expires_in"] = ExpiresIn,
+				["token_type"] = "Bearer",
+			});
+		}
 
 		public static string UserInfo() => JsonConvert.SerializeObject(new Dictionary<string, string>
 		{

@@ -48,6 +48,9 @@ namespace Android.Content.Res
 		public Java.IO.FileDescriptor FileDescriptor { get; }
 		public long StartOffset { get; }
 		public long Length { get; }
+
+		/// <summary>The stand-in holds no open file, so there is nothing to release.</summary>
+		public void Close() { }
 	}
 }
 

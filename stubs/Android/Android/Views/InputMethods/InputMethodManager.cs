@@ -16,7 +16,7 @@ namespace Android.Views.InputMethods
 
 		public bool HideSoftInputFromWindow(IBinder windowToken, HideSoftInputFlags flags) => true;
 
-		public void ShowSoftInputFromInputMethod(IBinder token, ShowFlags flags) { }
+		public bool ShowSoftInput(View view, ShowFlags flags) => true;
 	}
 }
 
