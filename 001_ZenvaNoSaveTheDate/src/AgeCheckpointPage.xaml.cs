@@ -12,8 +12,8 @@ namespace ZenvaNo.SaveTheDate
 			var backgroundImage = new Image();
 			var vaccineImage = new Image();
 			var vaccineFrame = new Frame();
+			var nameLabel = new Label();
 			var vaccinationNameLabel = new Label();
-			var doseLabel = new Label();
 			var dueTextLabel = new Label();
 			var pregTextLabel = new Label();
 			var infoStack = new StackLayout();
@@ -89,20 +89,20 @@ namespace ZenvaNo.SaveTheDate
 			infoStack.Padding = new Thickness(0, 0, 0, 0);
 			infoStack.Spacing = 2d;
 
-			vaccinationNameLabel.SetBinding(Label.TextProperty, "Name");
-			vaccinationNameLabel.FontFamily = Styles.BoldFont;
-			vaccinationNameLabel.FontSize = 26d;
-			vaccinationNameLabel.TextColor = Color.Black;
-			vaccinationNameLabel.FontAttributes = FontAttributes.Bold;
+			nameLabel.SetBinding(Label.TextProperty, "Name");
+			nameLabel.FontFamily = Styles.BoldFont;
+			nameLabel.FontSize = 26d;
+			nameLabel.TextColor = Color.Black;
+			nameLabel.FontAttributes = FontAttributes.Bold;
+			nameLabel.VerticalOptions = LayoutOptions.Center;
+			infoStack.Children.Add(nameLabel);
+
+			vaccinationNameLabel.SetBinding(Label.TextProperty, "VaccinationName");
+			vaccinationNameLabel.FontFamily = Styles.NormalFont;
+			vaccinationNameLabel.TextColor = Styles.StdGray;
+			vaccinationNameLabel.FontSize = 12d;
 			vaccinationNameLabel.VerticalOptions = LayoutOptions.Center;
 			infoStack.Children.Add(vaccinationNameLabel);
-
-			doseLabel.SetBinding(Label.TextProperty, "VaccinationName");
-			doseLabel.FontFamily = Styles.NormalFont;
-			doseLabel.TextColor = Styles.StdGray;
-			doseLabel.FontSize = 12d;
-			doseLabel.VerticalOptions = LayoutOptions.Center;
-			infoStack.Children.Add(doseLabel);
 
 			dueTextLabel.SetBinding(Label.TextProperty, "DueText");
 			dueTextLabel.FontFamily = Styles.NormalFont;

@@ -446,7 +446,7 @@ namespace ZenvaNo.SaveTheDate
                     {
                         // A picked value equal to DateTime(1,1,1), which is MinValue, clears the
                         // appointment instead of storing it.
-                        AgeCheckpoint.AppointmentDate = (value == new DateTime(1,1,1)) ? (DateTime?)null : value;
+                        AgeCheckpoint.AppointmentDate = (value == DateTime.MinValue) ? (DateTime?)null : value;
 
                         if (_schedule != null)
                         {
@@ -471,7 +471,7 @@ namespace ZenvaNo.SaveTheDate
                                 DependencyService.Get<ICalenderManager>().RemoveEvent(_schedule.Name, AgeCheckpoint.Name, AgeCheckpoint.AppointmentDate.Value);
                         }
 
-                        AgeCheckpoint.AppointmentDate = (value == new DateTime(1,1,1)) ? (DateTime?)null : value;
+                        AgeCheckpoint.AppointmentDate = (value == DateTime.MinValue) ? (DateTime?)null : value;
 
                         if (_schedule != null)
                         {
@@ -527,8 +527,7 @@ namespace ZenvaNo.SaveTheDate
 
                     // When the appointment has just been cleared, this reads MinValue, so the
                     // placeholder shows that date until it is hidden.
-                    DateTime a = AppointmentDate;
-                    AppointmentDatePlaceholder = a.ToString("MMM d, yyyy hh:mm tt").ToUpper();
+                    AppointmentDatePlaceholder = AppointmentDate.ToString("MMM d, yyyy hh:mm tt").ToUpper();
 
                     RaisePropertyChanged(nameof(AppointmentDate), nameof(AppointmentCheckmark), nameof(IsAppointmentDateVisible), nameof(AppointmentDatePlaceholder));
                     Analytics.LogVaccinationEvent(AgeCheckpoint);
@@ -559,10 +558,9 @@ namespace ZenvaNo.SaveTheDate
                         AgeCheckpoint.CompletedDate = DateTime.Today;
                     }
                     else
-                        AgeCheckpoint.CompletedDate = (value == new DateTime(1,1,1)) ? (DateTime?)null : value;
+                        AgeCheckpoint.CompletedDate = (value == DateTime.MinValue) ? (DateTime?)null : value;
 
-                    var completeDate = CompletedDate;
-                    CompletedDatePlaceholder = completeDate.ToString("MMM d, yyyy").ToUpper();
+                    CompletedDatePlaceholder = CompletedDate.ToString("MMM d, yyyy").ToUpper();
 
                     RaisePropertyChanged(nameof(CompletedDatePlaceholder));
 

@@ -82,10 +82,8 @@ namespace ZenvaNo.SaveTheDate
                 // The container is read when a type is resolved, not when this lambda is built.
                 // SetContainer may therefore follow the constructor, but it must come before any
                 // page resolves.
-                Func<Type,object> fu1Resolve = (type)=>{return _container.Resolve(type);};
-                var factory = new PastichePageFactory(fu1Resolve);
-                Func<Type,object> fu2Resolve = (type)=>{return _container.Resolve(type);};
-                MainPage = new ChromePage(factory,new PageFactory(fu2Resolve),parameter,cancelledCloudAuth);
+                var factory = new PastichePageFactory((type)=>{return _container.Resolve(type);});
+                MainPage = new ChromePage(factory,new PageFactory((type)=>{return _container.Resolve(type);}),parameter,cancelledCloudAuth);
             });
 
             if(!Settings.DisclaimerAccepted)
@@ -165,8 +163,7 @@ namespace ZenvaNo.SaveTheDate
         {
             // This assumes Current is an App whose container has been set. Otherwise it fails with
             // a cast or null reference exception.
-            var result = ((App)Current)._container.Resolve(serviceType);
-            return result;
+            return ((App)Current)._container.Resolve(serviceType);
         }
         ///<summary>
         ///解析服务
@@ -175,8 +172,7 @@ namespace ZenvaNo.SaveTheDate
         ///<returns>返回实例</returns>
         public static TService Resolve<TService>()
         {
-            var result = ((App)Current)._container.Resolve<TService>();
-            return result;
+            return ((App)Current)._container.Resolve<TService>();
         }
 		#endregion
 		#region 其它属性

@@ -210,8 +210,8 @@ namespace ZenvaNo.SaveTheDate {
              // On Windows the page height comes from App.ScreenHeight instead of the page bounds.
              // Example with height 640, top bar 50 and bottom bar visible: 640 - 52 - 50 = 538 for
              // the content.
-             var newBottomBarHeight = (model.IsBottomBarVisible ? Xamarin.Forms.Device.OnPlatform<double>(Bounds.Height, Bounds.Height, App.ScreenHeight) - 52 : Xamarin.Forms.Device.OnPlatform<double>(Bounds.Height, Bounds.Height, App.ScreenHeight));
-            var contentHeight = newBottomBarHeight - topBarHeight;
+             var heightAboveBottomBar = (model.IsBottomBarVisible ? Xamarin.Forms.Device.OnPlatform<double>(Bounds.Height, Bounds.Height, App.ScreenHeight) - 52 : Xamarin.Forms.Device.OnPlatform<double>(Bounds.Height, Bounds.Height, App.ScreenHeight));
+            var contentHeight = heightAboveBottomBar - topBarHeight;
 
             return new Rectangle(0, topBarHeight, Xamarin.Forms.Device.OnPlatform<double>(Bounds.Width, Bounds.Width, App.ScreenWidth), contentHeight);
         }
@@ -298,7 +298,7 @@ namespace ZenvaNo.SaveTheDate {
                 }
             }
 
-            TopBar.SetButtonsIfChanged(canGoBack, imageSource, text);
+            TopBar.SetButtons(canGoBack, imageSource, text);
         }
 
         Task OnTabButtonTapped(int tabIndex) {

@@ -42,10 +42,9 @@ namespace ZenvaNo.SaveTheDate
 		int CURRENT_VERSION = 1;
 
 		String GetSQLiteFile(){
-			string databasePath = "ProfileDatabase.db3";
+			string fileName = "ProfileDatabase.db3";
 			var folder = GetDocumentFolder();
-			var databaseFile = System.IO.Path.Combine(folder.Path, databasePath);
-			return databaseFile;
+			return System.IO.Path.Combine(folder.Path, fileName);
 		}
 
 		IFolder GetDocumentFolder(){
@@ -74,30 +73,27 @@ namespace ZenvaNo.SaveTheDate
 
 		public async Task<bool> ProfileTableExists() {
 			// count(*) comes back as a string and is parsed; nonzero means the table exists.
-			var table_exist = Database.CreateCommand("SELECT count(*) FROM sqlite_master WHERE name='Profile'", typeof(Profile).Name).ExecuteScalar<string>();
-			String rs = table_exist;
+			var count = Database.CreateCommand("SELECT count(*) FROM sqlite_master WHERE name='Profile'", typeof(Profile).Name).ExecuteScalar<string>();
 
-			if (rs != null && Int32.Parse(rs) != 0) {
+			if (count != null && Int32.Parse(count) != 0) {
 				return true;
 			}
 			return false;
 		} 
 
 		public async Task<bool> AgeCheckpointTableExists() {
-			var table_exist = Database.CreateCommand("SELECT count(*) FROM sqlite_master WHERE name='AgeCheckpoint'", typeof(AgeCheckpoint).Name).ExecuteScalar<string>();
-			String rs = table_exist;
+			var count = Database.CreateCommand("SELECT count(*) FROM sqlite_master WHERE name='AgeCheckpoint'", typeof(AgeCheckpoint).Name).ExecuteScalar<string>();
 
-			if (rs != null && Int32.Parse(rs) != 0) {
+			if (count != null && Int32.Parse(count) != 0) {
 				return true;
 			}
 			return false;
 		} 
 
 		public async Task<bool> VaccinationTableExists() {
-			var table_exist = Database.CreateCommand("SELECT count(*) FROM sqlite_master WHERE name='Vaccination'", typeof(Vaccination).Name).ExecuteScalar<string>();
-			String rs = table_exist;
+			var count = Database.CreateCommand("SELECT count(*) FROM sqlite_master WHERE name='Vaccination'", typeof(Vaccination).Name).ExecuteScalar<string>();
 
-			if (rs != null && Int32.Parse(rs) != 0) {
+			if (count != null && Int32.Parse(count) != 0) {
 				return true;
 			}
 			return false;

@@ -50,11 +50,11 @@ namespace ZenvaNo.SaveTheDate
             var r = new Rectangle(_closedPullDownBounds.X, _closedPullDownBounds.Bottom - 125 * this.heightScale, _closedPullDownBounds.Width, 125 * this.heightScale);
             ControlOverlay.SetValue(AbsoluteLayout.LayoutBoundsProperty, r);
 
-            foreach (var ctrl in PullDownBar.RowDefinitions)
+            foreach (var row in PullDownBar.RowDefinitions)
             {
                 // All six rows get a fixed 54 scaled units, which overrides the star and Auto
                 // heights set in the XAML.
-                ctrl.Height = 54 * this.heightScale;
+                row.Height = 54 * this.heightScale;
             }
 
             PullDownBar.SetValue(AbsoluteLayout.LayoutBoundsProperty, _closedPullDownBounds);
@@ -101,19 +101,19 @@ namespace ZenvaNo.SaveTheDate
 
         private async void OnPanned(object sender, PanEventArgs e)
         {
-            bool isAboutToClose = false;
+            bool shouldToggle = false;
             if (_isOpen)
             {
                 // An open bar closes only when dragged up more than 30 units.
-                isAboutToClose = PullDownBar.Bounds.Bottom < _openPullDownBounds.Bottom - 30;
+                shouldToggle = PullDownBar.Bounds.Bottom < _openPullDownBounds.Bottom - 30;
             }
             else
             {
                 // A closed bar opens only when dragged down more than 30 units.
-                isAboutToClose = PullDownBar.Bounds.Bottom > _closedPullDownBounds.Bottom + 30;
+                shouldToggle = PullDownBar.Bounds.Bottom > _closedPullDownBounds.Bottom + 30;
             }
 
-            if (isAboutToClose)
+            if (shouldToggle)
             {
                 _isOpen = !_isOpen;
             }

@@ -9,7 +9,7 @@ namespace ZenvaNo.SaveTheDate
         /// <param name="interval">Interval, in milliseconds, between ticks.</param>
         /// <param name="countdownFinishedEvent">Countdown finished event.</param>
         /// <param name="autoReset">If set to <c>true</c> auto reset the timer when the countdown finishes.</param>
-        void InitTimer(int interval, EventHandler countdownFinishedEvent, EventHandler upgradeDataEvent, bool autoReset = false);
+        void InitTimer(int interval, EventHandler countdownFinishedEvent, EventHandler updateDataEvent, bool autoReset = false);
 
         /// <summary>
         /// Starts the timer.
@@ -22,8 +22,8 @@ namespace ZenvaNo.SaveTheDate
         void StopTimer();
 
         /// <summary>
-        /// Gets the elapsed time, in milliseconds, since the last reset.
+        /// Gets the time left, in milliseconds, until the countdown finishes.
         /// </summary>
-        int ElapsedTime { get; }
+        int RemainingTime { get; }
     }
 }

@@ -99,9 +99,9 @@ namespace ZenvaNo.SaveTheDate
 				{
 	                // The double division keeps fractions; 125,000 ms gives 125.0 s, shown as
 	                // "02:05".
-	                double elapsedTime = CountdownTimer.ElapsedTime / 1000;
-	                int minutes = (int)(elapsedTime / 60);
-	                int seconds = (int)(elapsedTime % 60);
+	                double remainingSeconds = CountdownTimer.RemainingTime / 1000;
+	                int minutes = (int)(remainingSeconds / 60);
+	                int seconds = (int)(remainingSeconds % 60);
 	                TopBarClock = null;
 	                TopBarData = string.Format("{0}:{1}", minutes.ToString("00"), seconds.ToString("00"));
 	                RaisePropertyChanged(nameof(TopBarData), nameof(TopBarClock));
@@ -612,9 +612,9 @@ namespace ZenvaNo.SaveTheDate
             {
                 IsPaused = true; //pausing
                 CountdownTimer.StopTimer();
-                // The timer's ElapsedTime is kept as the duration for resume; the tick handler
+                // The timer's RemainingTime is kept as the duration for resume; the tick handler
                 // shows the same value as the countdown.
-                duration = CountdownTimer.ElapsedTime;
+                duration = CountdownTimer.RemainingTime;
                 DependencyService.Get<ISoundTrackPlayer>(DependencyFetchTarget.GlobalInstance).PauseSong();
                 NotifyService.DeleteLullabyNotification(SongName);
             }

@@ -247,8 +247,7 @@ namespace ZenvaNo.SaveTheDate
 				return 1;
 			else
 			{
-				var days =(int) (date - DateTime.Today).Days;
-				return days;
+				return (date - DateTime.Today).Days;
 			}
 
 
@@ -341,14 +340,14 @@ namespace ZenvaNo.SaveTheDate
 			get
 			{
 				// Without a name, the generic singular title is returned whatever the age group.
-				if (this?._schedule?.Name != null) {
-					if (this?._schedule?.AgeGroup == AgeGroup.Child) {
+				if (_schedule?.Name != null) {
+					if (_schedule?.AgeGroup == AgeGroup.Child) {
 						return "SCHEDULED VACCINES";
 					}
 				}
 
-				if (this?._schedule?.Name != null) {
-					if (this?._schedule?.AgeGroup == AgeGroup.Adolescent) {
+				if (_schedule?.Name != null) {
+					if (_schedule?.AgeGroup == AgeGroup.Adolescent) {
 						return "SCHOOL VACCINES";
 					}
 				}

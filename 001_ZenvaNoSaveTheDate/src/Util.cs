@@ -7,16 +7,15 @@ namespace ZenvaNo.SaveTheDate
 {
 	public static class Util
 	{
-		public static HtmlWebViewSource ConvertToHtml(string newValue)
+		public static HtmlWebViewSource ConvertToHtml(string html)
 		{
 			var htmlSource = new HtmlWebViewSource();
-			var oldValue = newValue;
 
-			if (newValue != null)
+			if (html != null)
 			{
 				// Html and BaseUrl are set only for non-null input; a null string returns an empty
 				// source with no base URL.
-				htmlSource.Html = oldValue;
+				htmlSource.Html = html;
 				htmlSource.BaseUrl = DependencyService.Get<IBaseURL>().Get();
 			}
 

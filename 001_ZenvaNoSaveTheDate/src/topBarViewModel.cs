@@ -61,7 +61,7 @@ namespace ZenvaNo.SaveTheDate
         /// Every argument is applied, so omitted ones reset. A call with no arguments hides both
         /// buttons and clears the right text and image.
         /// </summary>
-        public void SetButtonsIfChanged(bool leftButtonImageVisible = false, ImageSource rightButtonImage = null, string rightButtonText = null)
+        public void SetButtons(bool leftButtonImageVisible = false, ImageSource rightButtonImage = null, string rightButtonText = null)
         {
             IsLeftButtonVisible = leftButtonImageVisible;
             RightButtonText = rightButtonText;

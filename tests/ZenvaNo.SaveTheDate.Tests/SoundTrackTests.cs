@@ -188,11 +188,11 @@ namespace ZenvaNo.SaveTheDate.Tests
 			var timer = DependencyService.Get<ISuperTimer>(DependencyFetchTarget.GlobalInstance);
 			timer.InitTimer(1000, (s, e) => Interlocked.Increment(ref finished), (s, e) => Interlocked.Increment(ref ticks));
 			timer.StartTimer();
-			Assert.Equal(1000, timer.ElapsedTime);
+			Assert.Equal(1000, timer.RemainingTime);
 			Thread.Sleep(2600);
 			Assert.Equal(1, finished);
 			Assert.True(ticks >= 2);
-			Assert.Equal(1000 - ticks * 1000, timer.ElapsedTime);
+			Assert.Equal(1000 - ticks * 1000, timer.RemainingTime);
 		}
 	}
 }

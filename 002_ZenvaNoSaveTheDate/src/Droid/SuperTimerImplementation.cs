@@ -15,7 +15,7 @@ namespace ZenvaNo.SaveTheDate.Droid
         private Timer countdownTimer;
         private Timer internalTimer;
         private int interval;
-        private int elapsedTime = 0;
+        private int remainingSeconds = 0;
         public static void Init()
         {
         }
@@ -48,7 +48,7 @@ namespace ZenvaNo.SaveTheDate.Droid
             internalTimer.Elapsed += new ElapsedEventHandler((object sender, ElapsedEventArgs e) =>
             {
                 // Runs on a thread-pool thread and is not clamped, so it can go below zero.
-                elapsedTime--;
+                remainingSeconds--;
             });
             internalTimer.AutoReset = true;
         }
@@ -58,7 +58,7 @@ namespace ZenvaNo.SaveTheDate.Droid
             internalTimer = new Timer(1000);
             internalTimer.Elapsed += new ElapsedEventHandler((object sender, ElapsedEventArgs e) =>
             {
-                elapsedTime--;
+                remainingSeconds--;
             });
             // Extra per-second callback, raised after the decrement.
             internalTimer.Elapsed += new ElapsedEventHandler(ev);
@@ -68,7 +68,7 @@ namespace ZenvaNo.SaveTheDate.Droid
         public void StartTimer()
         {
             // Remaining time in whole seconds, e.g. 90500 ms gives 90; reset on every start.
-            elapsedTime = interval / 1000;
+            remainingSeconds = interval / 1000;
             countdownTimer.Start();
             internalTimer.Start();
         }
@@ -93,6 +93,6 @@ namespace ZenvaNo.SaveTheDate.Droid
         /// <summary>
         /// Remaining time in milliseconds, rounded to whole seconds.
         /// </summary>
-        public int ElapsedTime => elapsedTime * 1000;
+        public int RemainingTime => remainingSeconds * 1000;
     }
 }
