@@ -25,10 +25,10 @@ namespace ZenvaNo.SaveTheDate.Droid
 
             // The Android URI is converted to a System.Uri because the authenticator takes that
             // type.
-            Uri uri_android = new Uri(Intent.Data.ToString());
+            Uri uri = new Uri(Intent.Data.ToString());
 
             // Load redirectUrl page
-            AuthenticationState.Authenticator.OnPageLoading(uri_android);
+            AuthenticationState.Authenticator.OnPageLoading(uri);
             Intent activityIntent = new Intent(this, typeof(MainActivity));
 
             // ClearTop with SingleTop brings the existing MainActivity forward instead of stacking

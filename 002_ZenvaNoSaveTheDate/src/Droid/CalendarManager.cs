@@ -65,7 +65,7 @@ namespace ZenvaNo.SaveTheDate.Droid
                     .SetData(CalendarContract.Events.ContentUri)
                     .PutExtra("title", title)
                     .PutExtra("beginTime", GetDateTimeMS(AppointmentDate))
-                    .PutExtra("endTime", GetDateTimeMS(SetEndTime(AppointmentDate)));
+                    .PutExtra("endTime", GetDateTimeMS(GetEndTime(AppointmentDate)));
                 AndroidUtils.Context.StartActivity(intent);
             }
             catch (Exception ex)
@@ -96,7 +96,7 @@ namespace ZenvaNo.SaveTheDate.Droid
                 eventValues.Put("calendar_id", calendarID);
                 eventValues.Put("title", title);
                 eventValues.Put("dtstart", GetDateTimeMS(AppointmentDate));
-                eventValues.Put("dtend", GetDateTimeMS(SetEndTime(AppointmentDate)));
+                eventValues.Put("dtend", GetDateTimeMS(GetEndTime(AppointmentDate)));
                 // The provider rejects events without a time zone, so the device default is used
                 // for both ends.
                 eventValues.Put("eventTimezone", Java.Util.TimeZone.Default.ID);
@@ -107,9 +107,7 @@ namespace ZenvaNo.SaveTheDate.Droid
                     var uri = AndroidUtils.Context.ContentResolver.Insert(CalendarContract.Events.ContentUri, eventValues);
                     Console.WriteLine("Uri for new event: {0}", uri);
 
-                    string eventID = "";
-
-                    eventID = uri.LastPathSegment;
+                    string eventID = uri.LastPathSegment;
 
                     System.Console.WriteLine("eventID: " + eventID);
                     // The id is stored by title so DeleteEvent can find the event later.
@@ -142,7 +140,6 @@ namespace ZenvaNo.SaveTheDate.Droid
             try
             {
                 var eventid = Helpers.Settings.GetEventId(title);
-                int deleted;
 
                 var cr = AndroidUtils.Context.ContentResolver;
                 // Throws if no id was stored or it is the "empty" marker; the outer catch then
@@ -150,7 +147,7 @@ namespace ZenvaNo.SaveTheDate.Droid
                 var uri = ContentUris.WithAppendedId(CalendarContract.Events.ContentUri, long.Parse(eventid));
                 Console.WriteLine("Uri for deleted event: {0}", uri);
 
-                deleted = cr.Delete(uri, null, null);
+                cr.Delete(uri, null, null);
 
                 // Marks the title as having no event instead of removing the entry.
                 Helpers.Settings.AddEventId(title, "empty");
@@ -165,7 +162,7 @@ namespace ZenvaNo.SaveTheDate.Droid
         {
             string title = UserName.ToUpper() + "'s " + VaccineName + " Vaccination";
 
-            return (QueryReturn(title, AppointmentDate, VaccineName));
+            return (QueryEventExists(title, AppointmentDate, VaccineName));
 
         }
 
@@ -173,7 +170,7 @@ namespace ZenvaNo.SaveTheDate.Droid
         /// Looks for any instance with this title from one day before to one day after dt, so a
         /// moved appointment within a day still counts.
         /// </summary>
-        private bool QueryReturn(string title, DateTime dt, string eventDescription)
+        private bool QueryEventExists(string title, DateTime dt, string vaccineName)
         {
             try
             {
@@ -206,7 +203,7 @@ namespace ZenvaNo.SaveTheDate.Droid
             }
             catch (Exception ex)
             {
-                Console.WriteLine("Exception on checking if event exists for vaccine " + eventDescription + ": " + ex.Message);
+                Console.WriteLine("Exception on checking if event exists for vaccine " + vaccineName + ": " + ex.Message);
                 return false;
             }
         }
@@ -259,7 +256,7 @@ namespace ZenvaNo.SaveTheDate.Droid
         /// <summary>
         /// Every event lasts one hour, e.g. 09:30 to 10:30.
         /// </summary>
-        private DateTime SetEndTime(DateTime date)
+        private DateTime GetEndTime(DateTime date)
         {
             return date.AddHours(1);
         }

@@ -41,7 +41,7 @@ namespace ZenvaNo.SaveTheDate.Droid
             _fileService = DependencyService.Get<IFileService>();          
             _accountService = DependencyService.Get<IAccountService>();
 
-            var adminCredential = new GoogleAuthorizationCodeFlow.Initializer
+            var flowInitializer = new GoogleAuthorizationCodeFlow.Initializer
             {
                 ClientSecrets = new ClientSecrets
                 {
@@ -49,7 +49,7 @@ namespace ZenvaNo.SaveTheDate.Droid
                     ClientSecret = ""
                 }
             };
-            var googleAuthFlow = new GoogleAuthorizationCodeFlow(adminCredential);
+            var googleAuthFlow = new GoogleAuthorizationCodeFlow(flowInitializer);
             // Every listed property must exist on App.LoggedUser, otherwise the dictionary lookup
             // throws; "scopes" is only present after StoringDataIntoCache has run.
             var tokenResponse = new TokenResponse
@@ -321,10 +321,9 @@ namespace ZenvaNo.SaveTheDate.Droid
                     FilesResource.InsertMediaUpload request = service.Files.Insert(body, fileStream, App.backupZipContentType);
                     request.Fields = "id";
                     await request.UploadAsync();
-                    var data = request.ResponseBody;
                     // Only the insert path records the new id; an update keeps the id the file
                     // already has.
-                    App.LoggedUser.Properties["file_id"] = data.Id;
+                    App.LoggedUser.Properties["file_id"] = request.ResponseBody.Id;
                     _accountService.Update(App.LoggedUser);
                 }
             }

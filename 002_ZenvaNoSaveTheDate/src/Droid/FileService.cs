@@ -7,7 +7,7 @@ using Javax.Crypto.Spec;
 using ICSharpCode.SharpZipLib.Zip;
 using ICSharpCode.SharpZipLib.Core;
 
-using SecureString = Java.Security.Spec.IKeySpec;
+using Java.Security.Spec;
 
 [assembly: Xamarin.Forms.Dependency(typeof(ZenvaNo.SaveTheDate.Droid.FileService))]
 namespace ZenvaNo.SaveTheDate.Droid
@@ -156,7 +156,7 @@ namespace ZenvaNo.SaveTheDate.Droid
         /// </summary>
         public async Task<string> Encrypt(string content) 
         {
-            string hash;
+            string encrypted;
 
             try
             {
@@ -164,26 +164,26 @@ namespace ZenvaNo.SaveTheDate.Droid
 
                 SecretKeyFactory keyFactory = SecretKeyFactory.GetInstance("PBKDF2WithHmacSHA1");
 
-                SecureString keySpec = new PBEKeySpec(App.aesSecureKey.ToCharArray(), System.Text.Encoding.UTF8.GetBytes("SALT_PLACEHOLDER"), 1001, 256);
+                IKeySpec keySpec = new PBEKeySpec(App.aesSecureKey.ToCharArray(), System.Text.Encoding.UTF8.GetBytes("SALT_PLACEHOLDER"), 1001, 256);
 
-                byte[] b64Key = keyFactory.GenerateSecret(keySpec).GetEncoded();
+                byte[] keyBytes = keyFactory.GenerateSecret(keySpec).GetEncoded();
 
                 IvParameterSpec ivSpec = new IvParameterSpec(bIV);
 
-                SecretKeySpec secretKeySpecification = new SecretKeySpec(b64Key, "AES");
+                SecretKeySpec secretKeySpecification = new SecretKeySpec(keyBytes, "AES");
 
                 Cipher cipher = Cipher.GetInstance("AES/CBC/PKCS5PADDING");
 
                 cipher.Init(CipherMode.EncryptMode, secretKeySpecification, ivSpec);
 
-                hash = Base64.EncodeToString(cipher.DoFinal(System.Text.Encoding.UTF8.GetBytes(content)), Base64Flags.Default);
+                encrypted = Base64.EncodeToString(cipher.DoFinal(System.Text.Encoding.UTF8.GetBytes(content)), Base64Flags.Default);
             }
             catch (Exception ex)
             {
                 throw new Exception("File encryption error ocurred.", ex);
             }
 
-            return hash;
+            return encrypted;
         }
 
         /// <summary>
@@ -199,13 +199,13 @@ namespace ZenvaNo.SaveTheDate.Droid
 
                 SecretKeyFactory keyFactory = SecretKeyFactory.GetInstance("PBKDF2WithHmacSHA1");
 
-                SecureString keySpec = new PBEKeySpec(App.aesSecureKey.ToCharArray(), System.Text.Encoding.UTF8.GetBytes("SALT_PLACEHOLDER"), 1001, 256);
+                IKeySpec keySpec = new PBEKeySpec(App.aesSecureKey.ToCharArray(), System.Text.Encoding.UTF8.GetBytes("SALT_PLACEHOLDER"), 1001, 256);
 
-                byte[] b64Key = keyFactory.GenerateSecret(keySpec).GetEncoded();
+                byte[] keyBytes = keyFactory.GenerateSecret(keySpec).GetEncoded();
 
                 IvParameterSpec ivSpec = new IvParameterSpec(bIV);
 
-                SecretKeySpec secretKeySpecification = new SecretKeySpec(b64Key, "AES");
+                SecretKeySpec secretKeySpecification = new SecretKeySpec(keyBytes, "AES");
 
                 Cipher cipher = Cipher.GetInstance("AES/CBC/PKCS5PADDING");
 

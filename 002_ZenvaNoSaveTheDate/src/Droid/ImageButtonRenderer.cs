@@ -99,12 +99,12 @@ namespace ZenvaNo.SaveTheDate.Droid
                 var imagebase = Path.GetFileNameWithoutExtension(image.FileName);
                 // FileNamePressed is not checked, so it must name an existing drawable whenever
                 // FileName is set.
-                var imagetoggeled = Path.GetFileNameWithoutExtension(image.FileNamePressed);
+                var imagepressed = Path.GetFileNameWithoutExtension(image.FileNamePressed);
                 var drawable = global::Xamarin.Forms.Platform.Android.ResourceManager.GetDrawable(Resources,imagebase);
 
                 // Android picks the first matching state, so the pressed entry must come before
                 // the empty catch-all set.
-                states.AddState(new[] { Android.Resource.Attribute.StatePressed }, global::Xamarin.Forms.Platform.Android.ResourceManager.GetDrawable(Resources, imagetoggeled));
+                states.AddState(new[] { Android.Resource.Attribute.StatePressed }, global::Xamarin.Forms.Platform.Android.ResourceManager.GetDrawable(Resources, imagepressed));
                 states.AddState(new int[] { }, drawable);
                 Control.SetBackground(states);
 

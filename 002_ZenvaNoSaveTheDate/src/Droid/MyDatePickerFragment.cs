@@ -32,10 +32,10 @@ namespace ZenvaNo.SaveTheDate.Droid
         {
 
             // Back to a 1-based month for System.DateTime; the time part is midnight.
-            System.DateTime currentDate = new System.DateTime(year, monthOfYear + 1, dayOfMonth);
+            System.DateTime pickedDate = new System.DateTime(year, monthOfYear + 1, dayOfMonth);
 
             // Throws if no handler was attached before the user picks a date.
-            DateDialogDismissed(this, new DialogEventArgs { Result = currentDate });
+            DateDialogDismissed(this, new DialogEventArgs { Result = pickedDate });
 
         }
     }
